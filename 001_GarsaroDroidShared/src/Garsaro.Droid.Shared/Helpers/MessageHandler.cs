@@ -1,0 +1,23 @@
+using System;
+using Android.App;
+using Android.Content;
+using Android.Media;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+
+namespace Garsaro.Droid.Shared.Helpers
+{
+    public class MessageHandler : Handler
+    {
+        public Func<Message, bool> OnHandleMessage { get; set; }
+
+        public override void HandleMessage(Message msg)
+        {
+            if (OnHandleMessage == null || !OnHandleMessage(msg))
+            {
+                base.HandleMessage(msg);
+            }
+        }
+    }
+}

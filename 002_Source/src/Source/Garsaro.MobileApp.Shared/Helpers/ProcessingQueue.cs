@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Garsaro.Helpers
+{
+	public class ProcessingQueue<T>
+	{
+		Queue<T> _queue;
+		bool _processing;
+		CancellationTokenSource _cancel;
+
+		public Action<T> Consume;
+
+		public ProcessingQueue ()
+		{
+			_queue = new Queue<T> ();
+		}
+
+		public void Enqueue(T obj)
+		{
+			lock (this) {
+				_queue.Enqueue (obj);
+
+				if (!_processing) {
+					_cancel = new CancellationTokenSource ();
+
+					Task.Run (() => {
+						bool run = false;
+						Queue<T> q = null;
+
+						do {
+							lock(this) {
+								run = _queue.Count > 0  && !_cancel.IsCancellationRequested;
+								if (run) {
+									q = _queue;
+									_queue = new Queue<T>();
+								}
+							}
+
+							if (run) {
+								while (q.Count > 0) {
+									if (!_cancel.IsCancellationRequested) {
+										Consume?.Invoke (q.Dequeue ());
+									} else {
+										break;
+									}
+								}
+							}
+						} while (run);
+
+						lock (this) {
+							_cancel = null;
+						}
+					}, _cancel.Token);
+				}
+			}
+		}
+
+		public void Clear()
+		{
+			lock (this) {
+				_cancel?.Cancel ();
+				_queue = new Queue<T> ();
+			}
+		}
+	}
+
+	public class ExecQueue<T>
+	{
+		private class execItem
+		{
+			public Action<T> Action;
+			public T Arg;
+		}
+		private Queue<execItem> execQueue;
+		private Task execQueueTask;
+		public void Exec(Action<T> action, T state)
+		{
+			lock (this) {
+				if (execQueue == null) {
+					execQueue = new Queue<execItem> ();
+				}
+
+				execQueue.Enqueue (new execItem () { Action = action, Arg = state });
+
+				if (execQueueTask == null) {
+					execQueueTask = Task.Factory.StartNew (() => {
+						Queue<execItem> q = null;
+
+						do {
+							lock (this) {
+								if (execQueue != null) {
+									q = execQueue;
+								}
+
+								execQueue = null;
+							}
+
+							if (q != null) {
+								while (q.Count > 0) {
+									var item = q.Dequeue ();
+
+									item.Action (item.Arg);
+								}
+							}
+						} while (q != null);
+					}).ContinueWith ((t) => {
+						lock (this) {
+							execQueueTask = null;
+						}
+					});
+				}
+			}
+		}
+
+		public void Clear()
+		{
+			lock (this) {
+				execQueue = null;
+			}
+		}
+	}
+}

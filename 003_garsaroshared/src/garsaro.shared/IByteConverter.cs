@@ -1,0 +1,10 @@
+using System;
+
+namespace garsaro.shared
+{
+    public interface IByteConverter
+    {
+        Byte[] ToBytes(object inp);
+        object FromBytes(Byte[] inp, Type targetType, int idx);
+    }
+}

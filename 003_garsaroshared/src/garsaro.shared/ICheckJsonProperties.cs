@@ -1,0 +1,16 @@
+using System;
+
+namespace garsaro.shared.BaseClasses
+{
+    public interface IMongoExternalKeys
+    {
+        [Newtonsoft.Json.JsonIgnore]
+        global::System.Collections.Generic.List<string> ExternalKeys { get; set; }
+        [Newtonsoft.Json.JsonIgnore]
+        String ExternalBag { get; set; }
+    }
+    public interface IMongoObjectVersionized
+    {
+        long Version { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using MongoDB.Bson;
+using garsaro.shared.Cache;
+using garsaro.shared.Tools;
+
+namespace garsaro.shared
+{
+    public interface ISafeUserGroups
+    {
+        UserGroupLockedRead LockForRead();
+        UserGroupLockedRead LockForReadUpgradeable();
+        UserGroupLockedWrite LockForWrite();
+        UserGroupSettingsTemplate GetSettings(MongoDB.Bson.ObjectId groupId, UserGroupSettingsTemplate template, bool showSystem);
+        MongoDB.Bson.ObjectId Id { get; }
+        long Version { get; }
+        UserGroupRoot GetCopy();
+    }
+}

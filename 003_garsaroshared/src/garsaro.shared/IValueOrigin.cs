@@ -1,0 +1,10 @@
+namespace garsaro.shared
+{
+    public enum ValueOrigin
+    {
+        NoValue,
+        Default,
+        Inherited,
+        Set
+    }
+}

@@ -1,0 +1,10 @@
+using garsaro.shared.GateModel;
+
+namespace garsaro.shared
+{
+    public enum ServicePlanIntervalType
+    {
+        Strict,
+        Loose
+    }
+}

@@ -1,0 +1,42 @@
+namespace garsaro.shared
+{
+    public enum ServicePlanPeriod
+    {
+        Every10Years,
+        Every9Years,
+        Every8Years,
+        Every7Years,
+        Every6Years,
+        Every5Years,
+        Every4Years,
+        Every3Years,
+        Every2Years,
+        Every23Month,
+        Every22Month,
+        Every21Month,
+        Every20Month,
+        Every19Month,
+        Every18Month,
+        Every17Month,
+        Every16Month,
+        Every15Month,
+        Every14Month,
+        Every13Month,
+        Every12Month,
+        Every11Month,
+        Every10Month,
+        Every9Month,
+        Every8Month,
+        Every7Month,
+        Every6Month,
+        Every5Month,
+        Every4Month,
+        Every3Month,
+        Every2Month,
+        EveryMonth,
+        Every2Week,
+        EveryWeek,
+        Every2Day,
+        Daily
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace garsaro.shared.Transport.Exceptions
+{
+    public class NoSMSTextException : Exception
+    {
+        public NoSMSTextException()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace garsaro.shared {
+  public abstract class CustomerContextBase {
+    public object CustomerId { get; set; }
+
+    public abstract object SaveObject<T>(object obj) where T : BaseClasses.MongoObjectBase;
+    public abstract long NewVersion();
+  }
+
+}

@@ -1,0 +1,7 @@
+using System.Dynamic;
+
+namespace garsaro.shared {
+  public class ServerDataObject {
+    public object data;
+  }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace garsaro.shared.Tools
+{
+    /// Helper until we have a more resource friendly way to start (and cancel) threads
+    /// This is not meant to be for clients and do not throw Exceptions!
+    /// Exceptions are propergated through Task.Result.
+    public class LimittedThreadQueue
+    {
+        public LimittedThreadQueue(int maxThreads) => _maxThreads = maxThreads;
+        ConcurrentQueue<queueElem> _queue = new ConcurrentQueue<queueElem>();
+        int _activeThreads;
+        int _maxThreads;
+
+        public Task<R> Submit<T, R>(Func<T, R> func, T state, CancellationToken token)
+        {
+            var tcs = new TaskCompletionSource<R>();
+            var elem = new queueElem<T, R>(func, state, tcs, token);
+            _queue.Enqueue(elem);
+            if (Interlocked.Increment(ref _activeThreads) <= _maxThreads)
+            {
+                var thread = new Thread(() => 
+                {
+                    while (_queue.TryDequeue(out var next))
+                    {
+                        next.Perform();
+                        Interlocked.Decrement(ref _activeThreads);
+                    }
+                });
+                thread.Start();
+            }
+            return tcs.Task;
+        }
+
+        abstract class queueElem
+        {
+            public abstract void Perform();
+            public abstract Task Task { get; }
+        }
+        class queueElem<T, R> : queueElem
+        {
+            Func<T, R> action;
+            T state;
+
+            public TaskCompletionSource<R> tcs { get; private set; }
+            public override Task Task => tcs.Task;
+
+            public queueElem(Func<T, R> a, T s, TaskCompletionSource<R> taskCompletion, CancellationToken cancellation)
+            {
+                action = a;
+                state = s;
+                tcs = taskCompletion;
+                cancellation.Register(() => tcs.TrySetCanceled());
+            }
+            
+            public override void Perform()
+            {
+                try
+                {
+                    tcs.TrySetResult(action(state));
+                }
+                catch (Exception ex)
+                {
+                    tcs.TrySetException(ex);
+                }
+            }
+        }
+    }
+}
