@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
-using garsaro.shared.Cache;
 using garsaro.shared.Tools;
 
 namespace garsaro.shared

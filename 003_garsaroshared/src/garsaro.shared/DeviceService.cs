@@ -8,6 +8,7 @@ namespace garsaro.shared.GateModel
     [Flags]
     public enum GattProperty
     {
+        None = 0x0,
         read = 0x2,
         writeWithoutResponse = 0x4,
         write = 0x8,

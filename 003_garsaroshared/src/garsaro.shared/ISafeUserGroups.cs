@@ -1,6 +1,5 @@
 using System;
 using MongoDB.Bson;
-using garsaro.shared.Cache;
 using garsaro.shared.Tools;
 
 namespace garsaro.shared

@@ -1,5 +1,4 @@
 using garsaro.shared.BaseClasses;
-using garsaro.shared.LogicEngine;
 using garsaro.shared.Transport;
 
 namespace garsaro.shared.Model

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using garsaro.shared.ExceptionHandling;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using garsaro.shared.System;

@@ -7,7 +7,7 @@ namespace garsaro.shared.Tools
     {
         public static void Read(Action<string> gotLine, CancellationToken cancellation)
         {
-            var builder = new System.Text.StringBuilder();
+            var builder = new global::System.Text.StringBuilder();
             while (!cancellation.IsCancellationRequested)
             {
                 SpinWait.SpinUntil(() => cancellation.IsCancellationRequested || Console.KeyAvailable);
@@ -22,7 +22,7 @@ namespace garsaro.shared.Tools
                         break;
 
                     gotLine?.Invoke(builder.ToString());
-                    builder = new System.Text.StringBuilder();
+                    builder = new global::System.Text.StringBuilder();
                     continue;
                 }
                 builder.Append(key.KeyChar);

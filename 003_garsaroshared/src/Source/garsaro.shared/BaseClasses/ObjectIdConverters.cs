@@ -57,7 +57,7 @@ namespace garsaro.shared.BaseClasses
                     object outKey = null;
                     if(keyConverter != null)
                     {
-                        outKey = keyConverter.ReadJson(new JsonTextReader(new System.IO.StringReader("\"" + x.Key + "\"")), keyType, null, serializer);
+                        outKey = keyConverter.ReadJson(new JsonTextReader(new global::System.IO.StringReader("\"" + x.Key + "\"")), keyType, null, serializer);
                     }
                     else
                     {
@@ -106,6 +106,11 @@ namespace garsaro.shared.BaseClasses
             if (this is IMongoObjectVersionized)
                 ((IMongoObjectVersionized)(object)this).Version = ctx.NewVersion();
             return InternalSave(ctx);
+        }
+
+        protected virtual object InternalSave(CustomerContextBase ctx)
+        {
+            return ctx.SaveObject(this);
         }
 
         public virtual bool PreSave()

@@ -3,12 +3,6 @@ using System.Text;
 
 namespace garsaro.shared.GateModel
 {
-    public interface IUUID
-    {
-        byte Size { get; }
-        byte[] Data { get; }
-    }
-
     public class UUID16 : IUUID, IEquatable<IUUID>
     {
         public ushort Value;
