@@ -8,7 +8,7 @@ namespace Garsaro.Model
     {
         Dictionary<string, AssetRecord> _assetRecords = null;
 
-        public Helpers.OSType? OS { get; set; }
+        public garsaro.shared.OSType? OS { get; set; }
         public bool? KnoxLicenseActivated { get; set; }
         public garsaro.shared.KnoxLicenseInfo KnoxLicenseInfo { get; set; }
         public bool? IsDeviceAdmin { get; set; }

@@ -22,6 +22,20 @@ namespace Garsaro.Interfaces
                 return settings.GetValueOrDefault(key, false);
         }
 
+        public static T GetValueOrDefault<T>(this ISettingsWrapper settings, string key, T defaultValue = default(T))
+        {
+            if (typeof(T) == typeof(bool?))
+                return (T)(object)settings.GetValueOrDefault(key, (bool?)(object)defaultValue);
+            return settings.Get<T>(defaultValue, key);
+        }
+
+        public static bool AddOrUpdateValue<T>(this ISettingsWrapper settings, string key, T value)
+        {
+            if (typeof(T) == typeof(bool?))
+                return settings.AddOrUpdateValue(key, (bool?)(object)value);
+            return settings.Set<T>(value, key);
+        }
+
         public static bool Set<T>(this ISettingsWrapper settings, T value, [CallerMemberName] string key = null)
         {
             object o = value;

@@ -62,7 +62,7 @@ namespace Garsaro.Helpers
         /// <param name="info"></param>
         /// <param name="location"></param>
         /// <returns></returns>
-        public byte[] PackageDirect(AssetRecord[] info, LocationInfo location, bool asarray)
+        public byte[] PackageDirect(Model.AssetRecord[] info, LocationInfo location, bool asarray)
         {
             var ms = new MemoryStream();
             long totalLength = 0;

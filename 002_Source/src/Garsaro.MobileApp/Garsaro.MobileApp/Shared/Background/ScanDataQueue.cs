@@ -5,8 +5,6 @@ using Garsaro.Interfaces;
 using Garsaro.Model;
 using garsaro.shared;
 using Garsaro.MobileApp.Shared;
-using Garsaro.Services;
-using Garsaro.Services.WebAPI;
 using Garsaro.Shared.Internal;
 using System;
 using System.Collections.Generic;

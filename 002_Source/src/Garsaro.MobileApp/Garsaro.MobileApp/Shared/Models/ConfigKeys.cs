@@ -4,8 +4,6 @@ using Garsaro.Helpers;
 using Garsaro.Model;
 using Xamarin.Forms;
 using Garsaro.MobileApp.Shared;
-using Garsaro.Services;
-using Garsaro.Services.WebAPI;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -3,8 +3,6 @@ using Garsaro.Helpers;
 using Garsaro.Model;
 using Xamarin.Forms;
 using Garsaro.MobileApp.Shared;
-using Garsaro.Services;
-using Garsaro.Services.WebAPI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
