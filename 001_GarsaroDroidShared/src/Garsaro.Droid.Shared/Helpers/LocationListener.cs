@@ -3,7 +3,6 @@ using Android.App;
 using Android.Content;
 using Android.Locations;
 using Android.OS;
-using Android.Util;
 using Android.Runtime;
 
 namespace Garsaro.Droid.Shared.Helpers

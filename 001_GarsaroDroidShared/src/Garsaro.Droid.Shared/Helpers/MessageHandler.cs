@@ -1,10 +1,8 @@
 using System;
 using Android.App;
 using Android.Content;
-using Android.Media;
 using Android.OS;
 using Android.Runtime;
-using Android.Util;
 
 namespace Garsaro.Droid.Shared.Helpers
 {

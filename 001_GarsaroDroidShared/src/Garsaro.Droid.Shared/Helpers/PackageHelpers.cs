@@ -9,8 +9,6 @@ using Android.Net;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V4.Content;
-using Android.Telephony;
-using Android.Util;
 
 namespace Garsaro.Droid.Shared.Helpers
 {

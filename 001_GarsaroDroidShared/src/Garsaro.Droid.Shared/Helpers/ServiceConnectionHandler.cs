@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Threading;
 using Android.App;
 using Android.Content;
-using Android.Media;
 using Android.OS;
 using Android.Runtime;
-using Android.Util;
 using Garsaro.MobileApp.Shared.Interfaces;
 
 namespace Garsaro.Droid.Shared.Helpers
@@ -51,7 +49,7 @@ namespace Garsaro.Droid.Shared.Helpers
 
         protected void InternalConnect()
         {
-            if (State == ServiceConnectionState.NotConnected)
+            if (State == ServiceConnectionState.Disconnected)
             {
                 State = ServiceConnectionState.Connecting;
                 ActiveConnection = new ServiceConnection();

@@ -46,7 +46,7 @@ namespace Garsaro.Droid.Shared.CrossPlatform
     [NanoPlatformImplementation(typeof(ICrossLooperHandler))]
     public class CrossLooperHandler : ICrossLooperHandler
     {
-        public bool InvokeRequiered => Looper.MainLooper.IsCurrentThread;
+        public bool InvokeRequiered => !Looper.MainLooper.IsCurrentThread;
 
         public ICrossLooper CreateLooper()
         {

@@ -121,7 +121,7 @@ namespace Garsaro.Droid.Shared.Helpers
             }
             catch { }
 
-            model.OS = Garsaro.Helpers.OSType.Android;
+            model.OS = garsaro.shared.OSType.Android;
 
             try
             {
