@@ -260,7 +260,7 @@ namespace Garsaro.Helpers
                     }
 
 
-                    string uri = $"https://language.example/getlang.ashx?v={ConfigKeys.VersionName}&md5={md5}&c={langitem.LanguageCode}";
+                    string uri = $"{ConfigKeys.LanguageServerAddress}/getlang.ashx?v={ConfigKeys.VersionName}&md5={md5}&c={langitem.LanguageCode}";
 
                     HttpResponseMessage response = await client.GetAsync(uri);
                     response.EnsureSuccessStatusCode();
@@ -350,7 +350,7 @@ namespace Garsaro.Helpers
 
             using (HttpClient client = new HttpClient())
             {
-                string uri = $"https://language.example/{ConfigKeys.VersionName}/languagelist.json";
+                string uri = $"{ConfigKeys.LanguageServerAddress}/{ConfigKeys.VersionName}/languagelist.json";
 
                 HttpResponseMessage response = await client.GetAsync(uri);
                 response.EnsureSuccessStatusCode();

@@ -70,7 +70,7 @@ namespace Garsaro.Helpers
 
             var platf = PlatformResolverWrapper.Instance.OS.ToLower();
 
-            var crashuploaduri = $"https://language.example/registercrash.ashx?os={platf}&versionname={ConfigKeys.VersionName}&versioncode={ConfigKeys.VersionCode}";
+            var crashuploaduri = $"{ConfigKeys.LanguageServerAddress}/registercrash.ashx?os={platf}&versionname={ConfigKeys.VersionName}&versioncode={ConfigKeys.VersionCode}";
 
             var strexc = ExceptionSerializer.SerializeException(exception);
 

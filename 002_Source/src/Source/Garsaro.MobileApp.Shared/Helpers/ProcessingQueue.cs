@@ -24,7 +24,8 @@ namespace Garsaro.Helpers
 				_queue.Enqueue (obj);
 
 				if (!_processing) {
-					_cancel = new CancellationTokenSource ();
+					_processing = true;
+					var cancel = _cancel = new CancellationTokenSource ();
 
 					Task.Run (() => {
 						bool run = false;
@@ -32,16 +33,18 @@ namespace Garsaro.Helpers
 
 						do {
 							lock(this) {
-								run = _queue.Count > 0  && !_cancel.IsCancellationRequested;
+								run = _queue.Count > 0  && !cancel.IsCancellationRequested;
 								if (run) {
 									q = _queue;
 									_queue = new Queue<T>();
+								} else if (_cancel == cancel) {
+									_processing = false;
 								}
 							}
 
 							if (run) {
 								while (q.Count > 0) {
-									if (!_cancel.IsCancellationRequested) {
+									if (!cancel.IsCancellationRequested) {
 										Consume?.Invoke (q.Dequeue ());
 									} else {
 										break;
@@ -49,11 +52,7 @@ namespace Garsaro.Helpers
 								}
 							}
 						} while (run);
-
-						lock (this) {
-							_cancel = null;
-						}
-					}, _cancel.Token);
+					});
 				}
 			}
 		}
@@ -62,6 +61,7 @@ namespace Garsaro.Helpers
 		{
 			lock (this) {
 				_cancel?.Cancel ();
+				_processing = false;
 				_queue = new Queue<T> ();
 			}
 		}
@@ -91,11 +91,10 @@ namespace Garsaro.Helpers
 
 						do {
 							lock (this) {
-								if (execQueue != null) {
-									q = execQueue;
-								}
-
+								q = execQueue;
 								execQueue = null;
+								if (q == null)
+									execQueueTask = null;
 							}
 
 							if (q != null) {
@@ -106,10 +105,6 @@ namespace Garsaro.Helpers
 								}
 							}
 						} while (q != null);
-					}).ContinueWith ((t) => {
-						lock (this) {
-							execQueueTask = null;
-						}
 					});
 				}
 			}

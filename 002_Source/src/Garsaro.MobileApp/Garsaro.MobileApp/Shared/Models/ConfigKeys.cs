@@ -100,6 +100,12 @@ namespace Garsaro.Helpers
             set { Current.AddOrUpdateValue("serveraddress", value); }
         }
 
+        public static string LanguageServerAddress
+        {
+            get { return Current.GetValueOrDefault<string>("languageserveraddress", "https://language.example"); }
+            set { Current.AddOrUpdateValue("languageserveraddress", value); }
+        }
+
         public static string PushRegistrationID
         {
             get { return Current.GetValueOrDefault<string>("pushregistrationid"); }
