@@ -33,21 +33,21 @@ namespace Garsaro.Tests.Shared
             var h = new TimeoutHandlerBase();
             var fired = new List<object>();
             Action<object, object> cb = (handle, state) => { lock (fired) fired.Add(state); };
-            var cancelled = h.Timeout(60, cb, "cancelled");
-            var moved = h.Timeout(60, cb, "moved");
-            h.Timeout(120, cb, "kept");
-            var viaHandle = h.Timeout(60, cb, "viaHandle");
+            var cancelled = h.Timeout(100, cb, "cancelled");
+            var moved = h.Timeout(100, cb, "moved");
+            h.Timeout(200, cb, "kept");
+            var viaHandle = h.Timeout(100, cb, "viaHandle");
             h.CancelTimeout(cancelled);
             viaHandle.Cancel();
-            moved.Resubmit(250);
-            Thread.Sleep(180);
+            moved.Resubmit(2500);
+            Assert.True(SpinWait.SpinUntil(() => fired.Count > 0, 2000));
             Assert.Equal(new object[] { "kept" }, fired);
-            Thread.Sleep(250);
+            Assert.True(SpinWait.SpinUntil(() => fired.Count > 1, 5000));
             Assert.Equal(new object[] { "kept", "moved" }, fired);
 
-            h.Timeout(60, cb, "late");
+            h.Timeout(100, cb, "late");
             h.CancelAll();
-            Thread.Sleep(150);
+            Thread.Sleep(300);
             Assert.Equal(2, fired.Count);
             Assert.IsType<TimeoutAction>(TimeoutHandlerBase.GetITimeoutFromHandle(moved));
         }

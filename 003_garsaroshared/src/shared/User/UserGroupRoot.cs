@@ -78,8 +78,8 @@ namespace garsaro.shared {
     public override bool RemoveGroup(ObjectId id) {
       var path = FindGroupPath(id);
       bool hit = false;
-      if (path != null) {
-        var pathList = path.ToList();
+      var pathList = path.ToList();
+      if (pathList.Count > 1) {
         var remove = pathList[pathList.Count - 1];
         var owner = pathList[pathList.Count - 2];
         if (remove.UserGroups == null || remove.UserGroups.Count == 0) {
