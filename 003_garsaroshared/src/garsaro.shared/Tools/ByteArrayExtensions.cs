@@ -50,8 +50,10 @@ namespace garsaro.shared.Tools
             int ofs = buffer.Length;
             if (buffer.Length >= _bufferSize)
             {
+                if (_arrays.Count > 0)
+                    _arrays[_arrays.Count - 1] = _arrays[_arrays.Count - 1].Take(curPos).ToArray();
                 _arrays.Add(buffer);
-                curPos = 0;
+                curPos = buffer.Length;
             }
             else
                 while (ofs > 0)
@@ -85,7 +87,9 @@ namespace garsaro.shared.Tools
         }
         public byte[] ToArray()
         {
-            return _arrays.Append();
+            if (_arrays.Count == 0)
+                return new byte[0];
+            return _arrays.Take(_arrays.Count - 1).Concat(new[] { _arrays[_arrays.Count - 1].Take(curPos).ToArray() }).Append();
         }
     }
 }

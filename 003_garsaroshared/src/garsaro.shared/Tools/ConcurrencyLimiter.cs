@@ -10,7 +10,7 @@ namespace garsaro.shared.Tools
         public ConcurrencyLimiter(int maxConcurrent)
         {
             this.MaxConcurrent = maxConcurrent;
-            _waitQueue = new ConcurrentQueue<TaskCompletionSource<T>>();
+            _waitQueue = new ConcurrentQueue<Tuple<TaskCompletionSource<T>, ConcurrentObjectFactory<T>>>();
         }
         public async Task<T> CreateNew(ConcurrentObjectFactory<T> factory)
         {
@@ -21,22 +21,22 @@ namespace garsaro.shared.Tools
                 if (_currentConcurrent == MaxConcurrent)
                 {
                     queuedTask = new TaskCompletionSource<T>();
-                    _waitQueue.Enqueue(queuedTask);
+                    _waitQueue.Enqueue(Tuple.Create(queuedTask, factory));
                 }
                 else
                     _currentConcurrent++;
             }
 
             if (queuedTask == null)
-                return await CreateTask();
+                return await CreateTask(factory);
 
             return await queuedTask.Task;
 
-            async Task<T> CreateTask()
+            async Task<T> CreateTask(ConcurrentObjectFactory<T> create)
             {
-                return await factory(() =>
+                return await create(() =>
                 {
-                    TaskCompletionSource<T> item = null;
+                    Tuple<TaskCompletionSource<T>, ConcurrentObjectFactory<T>> item = null;
                     lock (this)
                     {
                         if (!_waitQueue.TryDequeue(out item))
@@ -45,22 +45,22 @@ namespace garsaro.shared.Tools
 
                     if (item != null)
                     {
-                        CreateTask().ContinueWith(t =>
+                        CreateTask(item.Item2).ContinueWith(t =>
                         {
 
                             if (t.IsFaulted)
-                                item.SetException(t.Exception);
+                                item.Item1.SetException(t.Exception);
                             else if (t.IsCanceled)
-                                item.SetCanceled();
+                                item.Item1.SetCanceled();
                             else
-                                item.SetResult(t.Result);
+                                item.Item1.SetResult(t.Result);
                         });
                     }
                 });
             }
         }
 
-        ConcurrentQueue<TaskCompletionSource<T>> _waitQueue;
+        ConcurrentQueue<Tuple<TaskCompletionSource<T>, ConcurrentObjectFactory<T>>> _waitQueue;
         int _currentConcurrent;
     }
 }

@@ -114,9 +114,9 @@ namespace garsaro.shared {
     }
 
     public bool Leave() {
-      if (_waitQueue.TryDequeue(out var taskSource)) {
-        taskSource.TrySetResult(true);
-        return true;
+      while (_waitQueue.TryDequeue(out var taskSource)) {
+        if (taskSource.TrySetResult(true))
+          return true;
       }
 
       bool res;

@@ -10,7 +10,8 @@ namespace garsaro.shared.Tools
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            return new NanoException((existingValue as NanoException).Message, (existingValue as NanoException).ErrorKey);
+            var o = Newtonsoft.Json.Linq.JObject.Load(reader);
+            return new NanoException((string)o["Message"], (string)o["ErrorKey"]);
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

@@ -19,7 +19,7 @@ namespace garsaro.shared.BaseClasses
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            var str = reader.Value as string;
+            var str = (string)Newtonsoft.Json.Linq.JToken.Load(reader);
             if (string.IsNullOrEmpty(str))
                 return objectType == typeof(ObjectId) ? ObjectId.Empty : (object)null;
             return new ObjectId(str);
