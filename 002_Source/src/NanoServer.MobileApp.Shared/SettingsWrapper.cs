@@ -134,6 +134,8 @@ namespace Garsaro.MobileApp.Shared
                             o = new DateTime(-l, DateTimeKind.Utc);
                         retVal = (T)o;
                     }
+                    else if (typeof(T) == typeof(Guid))
+                        retVal = (T)(object)Guid.Parse(_values[key]);
                     else
                         retVal = (T)Convert.ChangeType(_values[key], typeof(T), System.Globalization.CultureInfo.InvariantCulture);
                 }
