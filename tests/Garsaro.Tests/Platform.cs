@@ -48,7 +48,8 @@ namespace Garsaro.Tests
                 if (_ready)
                     return;
                 var home = Path.Combine(Path.GetTempPath(), "garsaro-tests-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(home);
+                // The app's files folder, as Android's Personal folder
+                Directory.CreateDirectory(Path.Combine(home, "Documents"));
                 Environment.SetEnvironmentVariable("HOME", home);
 
                 NewDevice();
