@@ -237,7 +237,7 @@ namespace Garsaro.Tests.MobileApp
         public void M7_DirectReportComesFromTheRegisteredScanner()
         {
             Android.App.Application.Context.PackageManager.Packages.Clear();
-            var bytes = new ScanDataQueue().PackageDirect(new AssetRecord[0], new LocationInfo { Latitude = 1 }, false);
+            var bytes = new ScanDataQueue().PackageDirect(new AssetRecord[0], new LocationInfo(DateTime.UtcNow, 0, 1, 0, 0, 0, 0), false);
             var plain = new MemoryStream();
             new DeflateStream(new MemoryStream(bytes), CompressionMode.Decompress).CopyTo(plain);
             var report = JObject.Parse(Encoding.UTF8.GetString(plain.ToArray(), 50, (int)plain.Length - 50));

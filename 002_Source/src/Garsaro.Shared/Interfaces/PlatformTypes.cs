@@ -65,21 +65,9 @@ namespace Garsaro.Attributes
 
 namespace Garsaro.Model
 {
-    /// A position fix of the phone.
-    public class LocationInfo
+    /// A position fix of the phone; the server reads it as a GPSLocationInfo.
+    public class LocationInfo : garsaro.shared.GPSLocationInfo
     {
-        public DateTime Date { get; set; }
-        public double Longitude { get; set; }
-        public double Latitude { get; set; }
-        public double Altitude { get; set; }
-        public float Speed { get; set; }
-        public float Bearing { get; set; }
-        public float Accuracy { get; set; }
-
-        public LocationInfo()
-        {
-        }
-
         public LocationInfo(DateTime date, double longitude, double latitude, float accuracy, float speed, float bearing, float altitude)
         {
             Date = date;
