@@ -57,14 +57,13 @@ namespace Android.OS
     {
     }
 
-    /// A thread's message queue: Prepare on the thread, then Loop until Quit or QuitSafely.
+    /// A thread's message queue: Prepare on the thread, then Loop until QuitSafely.
     public class Looper : Java.Lang.Object
     {
         static readonly ThreadLocal<Looper> _current = new ThreadLocal<Looper>();
         static readonly Lazy<Looper> _main = new Lazy<Looper>(StartMainLooper);
 
         readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
-        volatile bool _quitNow;
 
         public Thread Thread { get; private set; }
 
@@ -103,17 +102,11 @@ namespace Android.OS
         {
             var me = MyLooper() ?? throw new InvalidOperationException("No Looper; Looper.Prepare() wasn't called on this thread.");
             foreach (var action in me._queue.GetConsumingEnumerable())
-            {
-                if (me._quitNow)
-                    break;
                 action();
-            }
         }
 
         internal bool Enqueue(Action action)
         {
-            if (_queue.IsAddingCompleted)
-                return false;
             try
             {
                 _queue.Add(action);
@@ -123,13 +116,6 @@ namespace Android.OS
             {
                 return false;
             }
-        }
-
-        /// Stops at once; what is queued is dropped.
-        public void Quit()
-        {
-            _quitNow = true;
-            _queue.CompleteAdding();
         }
 
         /// Runs what is queued, then stops.

@@ -33,37 +33,36 @@ namespace garsaro.shared.Attributes
         }
     }
 
-    /// Marks the method that reads the characteristic with this UUID in place of its property.
+    /// Marks a method that stands in for the property of the characteristic with this UUID.
     [AttributeUsage(AttributeTargets.Method)]
-    public class GattCharacteristicReadAttribute : Attribute
+    public abstract class GattCharacteristicMethodAttribute : Attribute
     {
         public IUUID UUID { get; }
 
-        public GattCharacteristicReadAttribute(ushort uuid)
+        protected GattCharacteristicMethodAttribute(ushort uuid)
         {
             UUID = new UUID16(uuid);
         }
 
-        public GattCharacteristicReadAttribute(string uuid)
+        protected GattCharacteristicMethodAttribute(string uuid)
         {
             UUID = new UUID128(uuid);
         }
     }
 
-    /// Marks the method that writes the characteristic with this UUID in place of its property.
-    [AttributeUsage(AttributeTargets.Method)]
-    public class GattCharacteristicWriteAttribute : Attribute
+    /// Marks the method that reads the characteristic with this UUID in place of its property.
+    public class GattCharacteristicReadAttribute : GattCharacteristicMethodAttribute
     {
-        public IUUID UUID { get; }
+        public GattCharacteristicReadAttribute(ushort uuid) : base(uuid) { }
 
-        public GattCharacteristicWriteAttribute(ushort uuid)
-        {
-            UUID = new UUID16(uuid);
-        }
+        public GattCharacteristicReadAttribute(string uuid) : base(uuid) { }
+    }
 
-        public GattCharacteristicWriteAttribute(string uuid)
-        {
-            UUID = new UUID128(uuid);
-        }
+    /// Marks the method that writes the characteristic with this UUID in place of its property.
+    public class GattCharacteristicWriteAttribute : GattCharacteristicMethodAttribute
+    {
+        public GattCharacteristicWriteAttribute(ushort uuid) : base(uuid) { }
+
+        public GattCharacteristicWriteAttribute(string uuid) : base(uuid) { }
     }
 }
