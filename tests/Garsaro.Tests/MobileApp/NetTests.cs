@@ -173,7 +173,8 @@ namespace Garsaro.Tests.MobileApp
             var q = new ProcessingQueue<int>();
             var seen = new List<int>();
             var gate = new ManualResetEventSlim(false);
-            q.Consume = i => { if (i == 0) gate.Wait(); lock (seen) seen.Add(i); };
+            var entered = new ManualResetEventSlim(false);
+            q.Consume = i => { if (i == 0) { entered.Set(); gate.Wait(); } if (i < 0) throw new InvalidOperationException(); lock (seen) seen.Add(i); };
             for (int i = 0; i < 50; i++)
                 q.Enqueue(i);
             gate.Set();
@@ -182,15 +183,19 @@ namespace Garsaro.Tests.MobileApp
 
             gate.Reset();
             seen.Clear();
+            entered.Reset();
             q.Enqueue(0);
             q.Enqueue(1);
-            Thread.Sleep(100);
+            entered.Wait();
             q.Clear();
-            gate.Set();
             q.Enqueue(2);
+            Thread.Sleep(1000);
+            gate.Set();
             Assert.True(SpinWait.SpinUntil(() => { lock (seen) return seen.Contains(2); }, 5000));
-            Thread.Sleep(100);
             Assert.Equal(new[] { 0, 2 }, seen);
+
+            q.Enqueue(-1);
+            Assert.True(SpinWait.SpinUntil(() => { q.Enqueue(3); Thread.Sleep(10); lock (seen) return seen.Contains(3); }, 5000));
         }
 
         [Fact]
@@ -205,6 +210,8 @@ namespace Garsaro.Tests.MobileApp
             Thread.Sleep(50);
             q.Exec(n => { lock (seen) seen.Add(n); }, 99);
             Assert.True(SpinWait.SpinUntil(() => { lock (seen) return seen.Count == 21; }, 5000));
+            q.Exec(n => throw new InvalidOperationException(), 0);
+            Assert.True(SpinWait.SpinUntil(() => { q.Exec(n => { lock (seen) seen.Add(n); }, 100); Thread.Sleep(10); lock (seen) return seen.Contains(100); }, 5000));
         }
 
         [Fact]

@@ -10,6 +10,7 @@ namespace Garsaro.Helpers
 		Queue<T> _queue;
 		bool _processing;
 		CancellationTokenSource _cancel;
+		readonly object _consumeLock = new object ();
 
 		public Action<T> Consume;
 
@@ -44,15 +45,22 @@ namespace Garsaro.Helpers
 
 							if (run) {
 								while (q.Count > 0) {
-									if (!cancel.IsCancellationRequested) {
-										Consume?.Invoke (q.Dequeue ());
-									} else {
-										break;
+									lock (_consumeLock) {
+										if (!cancel.IsCancellationRequested) {
+											Consume?.Invoke (q.Dequeue ());
+										} else {
+											break;
+										}
 									}
 								}
 							}
 						} while (run);
-					});
+					}).ContinueWith ((t) => {
+						lock (this) {
+							if (_cancel == cancel)
+								_processing = false;
+						}
+					}, TaskContinuationOptions.OnlyOnFaulted);
 				}
 			}
 		}
@@ -105,7 +113,11 @@ namespace Garsaro.Helpers
 								}
 							}
 						} while (q != null);
-					});
+					}).ContinueWith ((t) => {
+						lock (this) {
+							execQueueTask = null;
+						}
+					}, TaskContinuationOptions.OnlyOnFaulted);
 				}
 			}
 		}
