@@ -180,7 +180,7 @@ namespace Garsaro.Tests.MobileApp
 
         static List<string> Files() => CrossFileSystem.ListFiles(CrossFileSystem.CacheFolder).Where(f => Path.GetFileName(f).StartsWith("detector")).ToList();
 
-        static bool Run(ScanDataQueue q, DetectorInfo info, bool wifi)
+        static bool Run(IScanDataUploader q, DetectorInfo info, bool wifi)
         {
             var done = new TaskCompletionSource<bool>();
             Task.Run(() => q.BackgroundUpload(info, done.SetResult, () => wifi));
@@ -191,7 +191,6 @@ namespace Garsaro.Tests.MobileApp
         public void M7_ReportsAreKeptThrottledSentAndCommitted()
         {
             ConfigKeys.UpdateSettings(new Dictionary<string, object> { { ConfigKeys.BackgroundUploadThrottle, 3L } });
-            var q = new ScanDataQueue();
             int before = Platform.Server.Reports.Count;
             var answers = new List<byte[]>();
             EventHandler<byte[]> onResult = (s, d) => answers.Add(d);
@@ -200,19 +199,19 @@ namespace Garsaro.Tests.MobileApp
             {
                 var info = new DetectorInfo { CreatedDate = DateTime.UtcNow, MobileBag = ConfigKeys.MobileBag };
                 info.AddOrUpdateAsset(new AssetRecord(DateTime.UtcNow, "8C:02:00:00:00:01", -60));
-                Assert.True(Run(q, info, false));
+                Assert.True(Run(ServiceHelper.Uploader, info, false));
                 Assert.Empty(Files());
                 Assert.Single(answers);
 
-                Assert.True(Run(q, info, false));
-                Assert.True(Run(q, info, false));
+                Assert.True(Run(ServiceHelper.Uploader, info, false));
+                Assert.True(Run(ServiceHelper.Uploader, info, false));
                 Assert.Equal(2, Files().Count);
                 Assert.Single(answers);
-                Assert.True(Run(q, info, false));
+                Assert.True(Run(ServiceHelper.Uploader, info, false));
                 Assert.Empty(Files());
                 Assert.Equal(3, (int)JObject.Parse(Encoding.UTF8.GetString(answers[1]))["stored"]);
 
-                Assert.True(Run(q, info, true));
+                Assert.True(Run(ServiceHelper.Uploader, info, true));
                 Assert.Equal(3, answers.Count);
             }
             finally

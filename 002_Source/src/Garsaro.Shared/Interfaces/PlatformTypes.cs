@@ -8,7 +8,7 @@ namespace Garsaro.Interfaces
     public enum PlatformResolveType
     {
         Singleton,
-        ResolveGlobalInstance,
+        ResolveGlobalInstance = Singleton,
         ResolveNewInstance
     }
 
