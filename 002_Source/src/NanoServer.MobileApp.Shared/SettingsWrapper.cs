@@ -57,7 +57,7 @@ namespace Garsaro.MobileApp.Shared
         public bool AddOrUpdateValue(string key, double value)
         {
             bool ret = !_values.ContainsKey(key);
-            this[key] = value.ToString();
+            this[key] = value.ToString(CultureInfo.InvariantCulture);
             return ret;
         }
 
@@ -78,14 +78,14 @@ namespace Garsaro.MobileApp.Shared
         public bool AddOrUpdateValue(string key, float value)
         {
             bool ret = !_values.ContainsKey(key);
-            this[key] = value.ToString();
+            this[key] = value.ToString(CultureInfo.InvariantCulture);
             return ret;
         }
 
         public bool AddOrUpdateValue(string key, int value)
         {
             bool ret = !_values.ContainsKey(key);
-            this[key] = value.ToString();
+            this[key] = value.ToString(CultureInfo.InvariantCulture);
             return ret;
         }
 
@@ -100,14 +100,14 @@ namespace Garsaro.MobileApp.Shared
         public bool AddOrUpdateValue(string key, long value)
         {
             bool ret = !_values.ContainsKey(key);
-            this[key] = value.ToString();
+            this[key] = value.ToString(CultureInfo.InvariantCulture);
             return ret;
         }
 
         public bool AddOrUpdateValue(string key, decimal value)
         {
             bool ret = !_values.ContainsKey(key);
-            this[key] = value.ToString();
+            this[key] = value.ToString(CultureInfo.InvariantCulture);
             return ret;
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Garsaro.Helpers;
 using Garsaro.Interfaces;
 using Garsaro.MobileApp.Shared;
@@ -54,6 +55,24 @@ namespace Garsaro.Tests.MobileApp
             Assert.Equal(0, back.GetValueOrDefault("i", 0));
             Assert.Equal("", new SettingsWrapper("{\"list\":[]}").GetValueOrDefault("list", "x"));
             Assert.ThrowsAny<FormatException>(() => new SettingsWrapper("{\"n\":\"abc\"}").GetValueOrDefault("n", 0));
+
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("da-DK");
+                s.AddOrUpdateValue("dbl", 57.0488);
+                s.AddOrUpdateValue("m", 129.95m);
+                CultureInfo.CurrentCulture = new CultureInfo("sv-SE");
+                s.AddOrUpdateValue("i", -87);
+                back = new SettingsWrapper(s.GetSettingsData());
+                Assert.Equal(57.0488, back.GetValueOrDefault("dbl", 0.0));
+                Assert.Equal(129.95m, back.GetValueOrDefault("m", 0m));
+                Assert.Equal(-87, back.GetValueOrDefault("i", 0));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
