@@ -44,6 +44,8 @@ namespace Garsaro.Tests.MobileApp
             Assert.Equal("Just now", Lang.GetPrettyDate(now.AddMinutes(1)));
             if (now.TimeOfDay > TimeSpan.FromHours(3))
             {
+                Assert.Equal("Just now", Lang.GetPrettyDate(DateTime.Now));
+                Assert.Matches("^3[0-9] seconds ago$", Lang.GetPrettyDate(DateTime.Now.AddSeconds(-30)));
                 Assert.Equal("1 minute ago", Lang.GetPrettyDate(now.AddSeconds(-90)));
                 Assert.Equal("5 minutes ago", Lang.GetPrettyDate(now.AddMinutes(-5.5)));
                 Assert.Equal("1 hour ago", Lang.GetPrettyDate(now.AddMinutes(-61)));

@@ -314,7 +314,7 @@ namespace Garsaro.Helpers
             {
                 if (secDiff < 60)
                 {
-                    if (secDiff > 1)
+                    if (secDiff < 2)
                         return Lang.Get("app.culture.justnow");
                     else
                         return string.Format(Lang.Get("app.culture.secondsago"), secDiff); 
