@@ -19,6 +19,7 @@ namespace Garsaro.Tests.Shared
             var fired = new List<object>();
             var all = new CountdownEvent(3);
             Action<object, object> cb = (handle, state) => { lock (fired) fired.Add(state); all.Signal(); };
+            h.Schedule(DateTime.UtcNow.AddDays(60), cb, "far");
             h.Timeout(150, cb, "c");
             h.Schedule(DateTime.UtcNow.AddMilliseconds(50), cb, "a");
             h.Schedule(DateTimeOffset.UtcNow.AddMilliseconds(100), cb, "b");
@@ -74,6 +75,9 @@ namespace Garsaro.Tests.Shared
             Assert.Contains(IncidentType.Droid_Addon_Missing, done);
             Assert.Contains(IncidentType.Droid_Addon_Permissions, MobileStatus.Droid_Addon_Permissions.IncidentTypes());
             Assert.Empty(MobileStatus.DeviceiOS.IncidentTypes());
+            var droid = MobileStatus.Droid_Gps_Off | MobileStatus.Droid_Bt_Failure;
+            Assert.Equal(new[] { IncidentType.Droid_Bt_Failure, IncidentType.Droid_Gps_Off }, droid.IncidentTypes());
+            Assert.Contains(IncidentType.iOS_Gps_Off, droid.IncidentTypesDone());
         }
 
         [Fact]

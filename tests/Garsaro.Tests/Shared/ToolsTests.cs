@@ -210,7 +210,7 @@ namespace Garsaro.Tests.Shared
             Assert.Equal("Gate offline", back.Message);
             Assert.Equal("errors.gate.offline", back.ErrorKey);
             Assert.Equal("errors.generic", new NanoException("x").ErrorKey);
-            Assert.Equal("null", JsonConvert.SerializeObject((NanoException)null, new NanoExceptionJsonConverter()));
+            Assert.Null(JsonConvert.DeserializeAnonymousType("{\"Status\":\"ok\",\"Error\":null}", new { Status = "", Error = (NanoException)null }).Error);
         }
     }
 

@@ -10,6 +10,8 @@ namespace garsaro.shared.Tools
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             var o = Newtonsoft.Json.Linq.JObject.Load(reader);
             return new NanoException((string)o["Message"], (string)o["ErrorKey"]);
         }

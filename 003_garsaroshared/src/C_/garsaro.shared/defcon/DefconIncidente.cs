@@ -15,13 +15,13 @@ namespace garsaro.shared.defcon
 	{
 		public static IEnumerable<IncidentType> IncidentTypes(this MobileStatus status)
 		{
-			if (status.HasFlag(MobileStatus.iOS_Bt_Off))
+			if (!status.HasFlag(MobileStatus.DeviceDroid) && status.HasFlag(MobileStatus.iOS_Bt_Off))
 				yield return IncidentType.iOS_Bt_Off;
 
-			if (status.HasFlag(MobileStatus.iOS_Gps_Off))
+			if (!status.HasFlag(MobileStatus.DeviceDroid) && status.HasFlag(MobileStatus.iOS_Gps_Off))
 				yield return IncidentType.iOS_Gps_Off;
 
-			if (status.HasFlag(MobileStatus.iOS_Old_App))
+			if (!status.HasFlag(MobileStatus.DeviceDroid) && status.HasFlag(MobileStatus.iOS_Old_App))
 				yield return IncidentType.iOS_Old_App;
 
 			if (status.HasFlag(MobileStatus.Droid_Bt_Failure))
@@ -57,13 +57,13 @@ namespace garsaro.shared.defcon
 
 		public static IEnumerable<IncidentType> IncidentTypesDone(this MobileStatus status)
 		{
-			if (status.HasFlag(MobileStatus.iOS_Bt_Off) == false)
+			if (status.HasFlag(MobileStatus.DeviceDroid) || status.HasFlag(MobileStatus.iOS_Bt_Off) == false)
 				yield return IncidentType.iOS_Bt_Off;
 
-			if (status.HasFlag(MobileStatus.iOS_Gps_Off) == false)
+			if (status.HasFlag(MobileStatus.DeviceDroid) || status.HasFlag(MobileStatus.iOS_Gps_Off) == false)
 				yield return IncidentType.iOS_Gps_Off;
 
-			if (status.HasFlag(MobileStatus.iOS_Old_App) == false)
+			if (status.HasFlag(MobileStatus.DeviceDroid) || status.HasFlag(MobileStatus.iOS_Old_App) == false)
 				yield return IncidentType.iOS_Old_App;
 
 			if (status.HasFlag(MobileStatus.Droid_Bt_Failure) == false)
