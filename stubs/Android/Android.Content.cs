@@ -13,7 +13,6 @@ namespace Android.Content
     [Flags]
     public enum Bind
     {
-        None = 0,
         AutoCreate = 1
     }
 
@@ -115,7 +114,7 @@ namespace Android.Content
         public void StartActivity(Intent intent)
         {
             if (!PackageManager.QueryIntentActivities(intent, 0).Any(r => intent.Component == null || (r.ActivityInfo.PackageName == intent.Component.PackageName && r.ActivityInfo.Name == intent.Component.ClassName)))
-                throw new ActivityNotFoundException("No Activity found to handle " + intent.Action);
+                throw new ActivityNotFoundException("Nothing on the device opens " + intent.Action);
             StartedActivities.Add(intent);
         }
 
@@ -174,8 +173,7 @@ namespace Android.Content.PM
     public enum Protection
     {
         Normal = 0,
-        Dangerous = 1,
-        Signature = 2
+        Dangerous = 1
     }
 
     public enum Permission

@@ -14,7 +14,6 @@ namespace Android.Locations
 
     public class Location : Java.Lang.Object
     {
-        public string Provider { get; }
         /// UTC time of the fix in milliseconds since 1970.
         public long Time { get; set; }
         public double Longitude { get; set; }
@@ -23,11 +22,6 @@ namespace Android.Locations
         public float Accuracy { get; set; }
         public float Speed { get; set; }
         public float Bearing { get; set; }
-
-        public Location(string provider)
-        {
-            Provider = provider;
-        }
     }
 
     public interface ILocationListener

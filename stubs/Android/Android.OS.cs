@@ -12,9 +12,6 @@ namespace Android.OS
         Kitkat = 19,
         Lollipop = 21,
         M = 23,
-        N = 24,
-        O = 26,
-        P = 28,
         Q = 29
     }
 
@@ -91,7 +88,7 @@ namespace Android.OS
         public static void Prepare()
         {
             if (_current.Value != null)
-                throw new InvalidOperationException("Only one Looper may be created per thread");
+                throw new InvalidOperationException("This thread has a looper already");
             _current.Value = new Looper() { Thread = System.Threading.Thread.CurrentThread };
         }
 
@@ -100,7 +97,7 @@ namespace Android.OS
         /// Runs the queue of this thread's looper until it quits.
         public static void Loop()
         {
-            var me = MyLooper() ?? throw new InvalidOperationException("No Looper; Looper.Prepare() wasn't called on this thread.");
+            var me = MyLooper() ?? throw new InvalidOperationException("No looper on this thread");
             foreach (var action in me._queue.GetConsumingEnumerable())
                 action();
         }
@@ -127,7 +124,7 @@ namespace Android.OS
         public Looper Looper { get; }
 
         /// A handler on the calling thread's looper.
-        public Handler() : this(Looper.MyLooper() ?? throw new InvalidOperationException("Can't create handler inside thread that has not called Looper.Prepare()"))
+        public Handler() : this(Looper.MyLooper() ?? throw new InvalidOperationException("No looper on this thread"))
         {
         }
 

@@ -4,18 +4,15 @@ using System;
 
 namespace Java.Lang
 {
-    /// Base of the Java peers; Handle stands for the Java object.
+    /// Base of the Java peers.
     public class Object : IDisposable
     {
-        public IntPtr Handle { get; private set; }
-
         public Object()
         {
         }
 
         public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer)
         {
-            Handle = handle;
         }
 
         public bool IsDisposed { get; private set; }
@@ -23,7 +20,6 @@ namespace Java.Lang
         public void Dispose()
         {
             IsDisposed = true;
-            Handle = IntPtr.Zero;
         }
     }
 }
