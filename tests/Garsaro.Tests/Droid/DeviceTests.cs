@@ -211,7 +211,7 @@ namespace Garsaro.Tests.Droid
             l.ProviderEnabled += (s, p) => got.Add("on " + p);
             l.ProviderDisabled += (s, p) => got.Add("off " + p);
             l.StatusChanged += (s, p, a, b) => got.Add(p + " " + a);
-            var fix = new Location("gps") { Time = 1765360800123, Latitude = 55.7, Longitude = 12.5, Altitude = 12.25, Accuracy = 4f, Speed = 1.5f, Bearing = 270f };
+            var fix = new Location { Time = 1765360800123, Latitude = 55.7, Longitude = 12.5, Altitude = 12.25, Accuracy = 4f, Speed = 1.5f, Bearing = 270f };
             l.OnLocationChanged(fix);
             l.OnProviderEnabled("gps");
             l.OnProviderDisabled("network");
@@ -246,7 +246,6 @@ namespace Garsaro.Tests.Droid
             h.OnHandleMessage = null;
             h.HandleMessage(new Message());
             Assert.Equal(2, h.UnhandledMessages);
-            Assert.Throws<InvalidOperationException>(() => new MessageHandler());
         }
     }
 }

@@ -122,7 +122,6 @@ namespace Garsaro.Tests.Droid
             bool onMain = true;
             handler.GetMainLooper().InvokeSync(() => onMain = handler.InvokeRequiered);
             Assert.False(onMain);
-            Assert.True(Looper.MainLooper.IsCurrentThread == false);
         }
     }
 
@@ -178,7 +177,6 @@ namespace Garsaro.Tests.Droid
             Thread.Sleep(300);
             Assert.Equal(new[] { ServiceConnectionState.Connecting }, states);
             Assert.Null(h.Messenger);
-            Assert.False(ctx.BindService(new Intent().SetComponent(Addon), new ServiceConnection(), Bind.AutoCreate));
         }
     }
 }

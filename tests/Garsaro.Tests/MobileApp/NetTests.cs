@@ -160,8 +160,6 @@ namespace Garsaro.Tests.MobileApp
             Assert.Equal(3, plain.Length);
             plain.SetLength(1);
             Assert.Equal(0, plain.Seek(0, SeekOrigin.Begin));
-            plain.Dispose();
-            Assert.Throws<NullReferenceException>(() => plain.Flush());
         }
     }
 

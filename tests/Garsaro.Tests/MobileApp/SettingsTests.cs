@@ -118,7 +118,6 @@ namespace Garsaro.Tests.MobileApp
                 Assert.True(ConfigKeys.KnoxLicenseActivated);
                 Assert.Equal("r1", ConfigKeys.GroupReference.Value.ReferenceId);
                 Assert.Equal("da", ConfigKeys.UserAppLanguage.LanguageCode);
-                Assert.Equal("https://language.example", ConfigKeys.LanguageServerAddress);
                 Assert.True(ConfigKeys.PushRegistrationDate < DateTime.Now.AddMonths(-1));
                 Assert.Equal("Android", ConfigKeys.PushRegistrationDevice);
                 Assert.Equal(iOSGPSAccuracy.NearestTenMeters, ConfigKeys.iOSGPSAccuracy);

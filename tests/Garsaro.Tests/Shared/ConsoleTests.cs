@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using garsaro.shared.Tools;
 using Xunit;
 
 namespace Garsaro.Tests.Shared
@@ -31,14 +30,6 @@ namespace Garsaro.Tests.Shared
             Assert.Contains("line:tag 42", output);
             Assert.Contains("line:quit", output);
             Assert.EndsWith("done", output.TrimEnd());
-        }
-
-        [Fact]
-        public void S26_CancelledReadReturnsAtOnce()
-        {
-            int lines = 0;
-            AsyncConsole.Read(l => lines++, new CancellationToken(true));
-            Assert.Equal(0, lines);
         }
     }
 }

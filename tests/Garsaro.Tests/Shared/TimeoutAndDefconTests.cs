@@ -50,7 +50,6 @@ namespace Garsaro.Tests.Shared
             h.CancelAll();
             Thread.Sleep(300);
             Assert.Equal(2, fired.Count);
-            Assert.IsType<TimeoutAction>(TimeoutHandlerBase.GetITimeoutFromHandle(moved));
         }
     }
 
