@@ -85,39 +85,38 @@ namespace Garsaro.Tests.MobileApp
 
     public class M16_ScannerExtras
     {
-        [Fact]
-        public void M16_PlainScannerGetsTheDefaultsExtendedOneAnswers()
+        /// Makes every request of IBTLEScannerExtension; the answers that come back.
+        static List<bool> Requests(IBTLEScanner s)
         {
-            IBTLEScanner plain = new TestScanner();
             var answers = new List<bool>();
-            Assert.False(plain.GetIsBatteryOptimized());
-            Assert.True(plain.GetIsDeviceAdmin());
-            Assert.False(plain.GetIsHuawei());
-            Assert.True(plain.GetIsBackgroundingEnabled());
-            Assert.Equal(AddOnState.Installed, plain.GetAddOnState());
-            plain.RequestExcludeBatteryOptimization(answers.Add);
-            plain.RequestDeviceAdmin(answers.Add);
-            plain.ActivateKnoxLicense(answers.Add);
-            plain.FixAddOn(answers.Add);
-            plain.ActivateHuaweiProtectedApps();
-            plain.RequestEnableBackgrounding();
-            Assert.Equal(new[] { true, true, true }, answers);
-
-            var ext = new ExtendedScanner();
-            IBTLEScanner s = ext;
-            answers.Clear();
-            Assert.True(s.GetIsBatteryOptimized());
-            Assert.False(s.GetIsDeviceAdmin());
-            Assert.True(s.GetIsHuawei());
-            Assert.False(s.GetIsBackgroundingEnabled());
-            Assert.Equal(AddOnState.PermissionRequired, s.GetAddOnState());
             s.RequestExcludeBatteryOptimization(answers.Add);
             s.RequestDeviceAdmin(answers.Add);
             s.ActivateKnoxLicense(answers.Add);
             s.FixAddOn(answers.Add);
             s.ActivateHuaweiProtectedApps();
             s.RequestEnableBackgrounding();
-            Assert.Equal(new[] { false, false, false }, answers);
+            return answers;
+        }
+
+        [Fact]
+        public void M16_PlainScannerGetsTheDefaultsExtendedOneAnswers()
+        {
+            IBTLEScanner plain = new TestScanner();
+            Assert.False(plain.GetIsBatteryOptimized());
+            Assert.True(plain.GetIsDeviceAdmin());
+            Assert.False(plain.GetIsHuawei());
+            Assert.True(plain.GetIsBackgroundingEnabled());
+            Assert.Equal(AddOnState.Installed, plain.GetAddOnState());
+            Assert.Equal(new[] { true, true, true }, Requests(plain));
+
+            var ext = new ExtendedScanner();
+            IBTLEScanner s = ext;
+            Assert.True(s.GetIsBatteryOptimized());
+            Assert.False(s.GetIsDeviceAdmin());
+            Assert.True(s.GetIsHuawei());
+            Assert.False(s.GetIsBackgroundingEnabled());
+            Assert.Equal(AddOnState.PermissionRequired, s.GetAddOnState());
+            Assert.Equal(new[] { false, false, false }, Requests(s));
             Assert.Equal(new[] { "fix", "huawei", "backgrounding" }, ext.Calls);
         }
     }
