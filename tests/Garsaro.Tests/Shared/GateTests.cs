@@ -43,6 +43,9 @@ namespace Garsaro.Tests.Shared
 
     public class S10_GattModel
     {
+        [GattService(0x1111), GattService(0x2222)]
+        interface ITwoServices { }
+
         static readonly Guid ServiceGuid = new Guid("00004C4E-0000-1000-8000-00805F9B34FB");
 
         static Dictionary<string, PropertyInfo> Characteristics(TypeInfo service) =>
@@ -85,6 +88,7 @@ namespace Garsaro.Tests.Shared
             gate.Settings = null;
             Assert.Empty(GattCharacteristicAttribute.GetReadFunc<string>(ch["Settings"], gate)("c"));
             Assert.Null(GattServiceAttribute.FindImplementor(typeof(FirmwareGate).GetTypeInfo(), Guid.NewGuid()));
+            Assert.Equal(typeof(ITwoServices).GetTypeInfo(), GattServiceAttribute.FindImplementor(typeof(ITwoServices).GetTypeInfo(), new UUID16(0x2222).ToGuid()));
         }
 
         [Fact]
@@ -117,6 +121,7 @@ namespace Garsaro.Tests.Shared
             Assert.Equal(ServiceGuid, new UUID16(0x4C4E).ToGuid());
             Assert.Equal(new UUID128(ServiceGuid), new UUID128(0x4C4E));
             Assert.Equal(new UUID128(ServiceGuid), new UUID128(ServiceGuid.ToByteArray()));
+            Assert.Equal(new UUID128(ServiceGuid).Data.Length, new UUID128(ServiceGuid).Size);
             Assert.Equal("0x4C4E", new UUID16(0x4C4E).ToString());
             Assert.True(new UUID16(0x4C4E).Equals(0x4C4E));
             Assert.True(new UUID16(0x4C4E).Equals((object)(ushort)0x4C4E));

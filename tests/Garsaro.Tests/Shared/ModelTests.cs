@@ -101,8 +101,10 @@ namespace Garsaro.Tests.Shared
             j.Remove("Location");
             errors.Clear();
             parsed = j.ParseDetectorInfoMobile(0, errors.Add);
-            Assert.IsType<NullReferenceException>(errors.Last());
-            Assert.Equal(0, parsed.GarsaRosFound);
+            Assert.Equal(3, errors.Count);
+            Assert.Null(parsed.Location);
+            Assert.Equal(2, parsed.GarsaRosFound);
+            Assert.Equal("Pixel", parsed.PhoneModel);
         }
     }
 

@@ -71,6 +71,39 @@ namespace Garsaro.Tests.Shared
             Assert.False(g.Leave());
             Assert.Equal(new[] { true, false }, changes);
         }
+
+        [Fact]
+        public void S19_AWaiterQueuedWhileTheHolderLeavesStillEnters()
+        {
+            const int rounds = 20000;
+            var gates = Enumerable.Range(0, rounds).Select(i => new BoolGateAsync(true)).ToArray();
+            var observables = Enumerable.Range(0, rounds).Select(i => new BoolGateObservable(true)).ToArray();
+            var waiters = new List<Task<bool>>();
+            var barrier = new Barrier(2);
+            var entering = new Thread(() =>
+            {
+                for (int i = 0; i < rounds; i++)
+                {
+                    barrier.SignalAndWait();
+                    waiters.Add(gates[i].EnterAsync());
+                    waiters.Add(observables[i].EnterAsync());
+                }
+            });
+            var leaving = new Thread(() =>
+            {
+                for (int i = 0; i < rounds; i++)
+                {
+                    barrier.SignalAndWait();
+                    gates[i].Leave();
+                    observables[i].Leave();
+                }
+            });
+            entering.Start();
+            leaving.Start();
+            entering.Join();
+            leaving.Join();
+            Assert.All(waiters, w => Assert.True(w.IsCompleted && w.Result));
+        }
     }
 
     public class S20_Concurrency
@@ -89,6 +122,10 @@ namespace Garsaro.Tests.Shared
             releaseFirst();
             Assert.Equal(2, await second);
             Assert.Equal(3, await limiter.CreateNew(done => { done(); return Task.FromResult(3); }));
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => limiter.CreateNew(done => throw new InvalidOperationException()));
+            var afterFailure = limiter.CreateNew(done => { done(); return Task.FromResult(4); });
+            Assert.True(afterFailure.IsCompleted);
         }
 
         [Fact]

@@ -89,6 +89,7 @@ namespace Garsaro.Tests.Shared
             Assert.Empty(ApiResult.SortAggregation(null));
             Assert.Equal("{ $sort: {\"F\": 1}}", ApiResult.SortAggregation(SortKey.DefaultSort("F")).Single());
             Assert.Single(ApiResult.ApiResultAggregation(null, null));
+            Assert.Contains("$slice: [\"$results\", 0, 10]", ApiResult.ApiResultAggregation(null, 10).Last());
             Assert.Throws<Exception>(() => ApiResult.ApiResultAggregation(0, 10).ToList());
         }
 

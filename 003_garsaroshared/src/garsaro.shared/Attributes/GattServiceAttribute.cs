@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using garsaro.shared.GateModel;
 
@@ -22,8 +23,7 @@ namespace garsaro.shared.Attributes
         public static TypeInfo FindImplementor(TypeInfo info,Guid uuid)
         {
             TypeInfo outp = null;
-            var attr = info.GetCustomAttribute<GattServiceAttribute>();
-            if ((attr != null) && (attr.UUID.ToGuid() == uuid))
+            if (info.GetCustomAttributes<GattServiceAttribute>().Any(attr => attr.UUID.ToGuid() == uuid))
             {
                 outp = info;
             }

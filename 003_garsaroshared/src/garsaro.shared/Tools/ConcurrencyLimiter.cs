@@ -34,7 +34,7 @@ namespace garsaro.shared.Tools
 
             async Task<T> CreateTask(ConcurrentObjectFactory<T> create)
             {
-                return await create(() =>
+                Action done = () =>
                 {
                     Tuple<TaskCompletionSource<T>, ConcurrentObjectFactory<T>> item = null;
                     lock (this)
@@ -56,7 +56,16 @@ namespace garsaro.shared.Tools
                                 item.Item1.SetResult(t.Result);
                         });
                     }
-                });
+                };
+                try
+                {
+                    return await create(done);
+                }
+                catch
+                {
+                    done();
+                    throw;
+                }
             }
         }
 

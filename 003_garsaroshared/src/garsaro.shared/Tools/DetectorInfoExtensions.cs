@@ -131,7 +131,7 @@ namespace garsaro.shared.Tools
 
                 detectorInfo.Id = ObjectId.GenerateNewId();
 
-                var Location = token["Location"].ToObject<JObject>();
+                var Location = token["Location"]?.ToObject<JObject>();
                 if (Location != null)
                 {
                     detectorInfo.Location = new GPSLocationInfo();

@@ -45,22 +45,26 @@ namespace garsaro.shared {
     }
 
     public bool Leave() {
-      if (_waitQueue.TryDequeue(out var taskSource)) {
-        taskSource.SetResult(true);
-        return true;
-      }
+      lock (_waitQueue) {
+        if (_waitQueue.TryDequeue(out var taskSource)) {
+          taskSource.SetResult(true);
+          return true;
+        }
 
-      return Interlocked.CompareExchange(ref _gate, 0, 1) == 1;
+        return Interlocked.CompareExchange(ref _gate, 0, 1) == 1;
+      }
     }
 
     public Task<bool> EnterAsync() {
       TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
-      if (Enter()) {
-        // We already have the lock
-        tcs.SetResult(true);
-      } else {
-        // We need to wait until Leave is called
-        _waitQueue.Enqueue(tcs);
+      lock (_waitQueue) {
+        if (Enter()) {
+          // We already have the lock
+          tcs.SetResult(true);
+        } else {
+          // We need to wait until Leave is called
+          _waitQueue.Enqueue(tcs);
+        }
       }
 
       return tcs.Task;
@@ -100,30 +104,34 @@ namespace garsaro.shared {
     }
 
     public Task<bool> EnterAsync(CancellationToken? cancel = null) {
-      if (_gate.Enter()) {
-        _gateChanged?.Invoke(true);
-        return Task.FromResult(true);
-      } else {
-        var tcs = new TaskCompletionSource<bool>();
-        cancel?.Register(() => {
-          tcs.TrySetResult(false);
-        });
-        _waitQueue.Enqueue(tcs);
-        return tcs.Task;
+      lock (_waitQueue) {
+        if (_gate.Enter()) {
+          _gateChanged?.Invoke(true);
+          return Task.FromResult(true);
+        } else {
+          var tcs = new TaskCompletionSource<bool>();
+          cancel?.Register(() => {
+            tcs.TrySetResult(false);
+          });
+          _waitQueue.Enqueue(tcs);
+          return tcs.Task;
+        }
       }
     }
 
     public bool Leave() {
-      while (_waitQueue.TryDequeue(out var taskSource)) {
-        if (taskSource.TrySetResult(true))
-          return true;
-      }
+      lock (_waitQueue) {
+        while (_waitQueue.TryDequeue(out var taskSource)) {
+          if (taskSource.TrySetResult(true))
+            return true;
+        }
 
-      bool res;
-      if (res = _gate.Leave()) {
-        _gateChanged?.Invoke(false);
+        bool res;
+        if (res = _gate.Leave()) {
+          _gateChanged?.Invoke(false);
+        }
+        return res;
       }
-      return res;
     }
 
     public static implicit operator bool(BoolGateObservable g) {

@@ -121,7 +121,7 @@ namespace garsaro.shared.GraphQL
                           $slice: [""$results"", {0}, {1}]
                         }}
                       }}
-                    }}", (page - 1) * limit, limit);
+                    }}", ((page ?? 1) - 1) * limit, limit);
 			}
 		}
 

@@ -53,7 +53,7 @@ namespace garsaro.shared.GateModel
 
         public Guid Value;
 
-        public byte Size => 22;
+        public byte Size => 16;
         public byte[] Data => Value.ToByteArray();
 
         public UUID128(string uuid)
