@@ -27,6 +27,7 @@ namespace Garsaro.Tests.MobileApp
             Assert.Equal("Cancel", Lang.Cancel());
             Assert.Equal("*NA*:app.nothing", Lang.Get("app.nothing"));
             Assert.Null(Lang.GetIfExists("common.phonecountrycodes"));
+            Assert.Equal(new[] { "+45", "+46", "+47" }, Lang.PhonePrefixes);
             Assert.Equal("1 minute ago", Lang.GetIfExists("app.culture.oneminuteago"));
             Assert.Equal("https://www.garsaro.com/activate", Lang.ActivateUrl());
             Lang.OverrideActivation("https://example.test/a");
@@ -59,6 +60,7 @@ namespace Garsaro.Tests.MobileApp
         {
             try
             {
+                Assert.True(Lang.CheckCacheFromServer().Result);
                 ConfigKeys.UserAppLanguage = new LanguageItem { LanguageCode = "da" };
                 Lang.Instance.Init();
                 Assert.Equal("Yes", Lang.Yes());

@@ -171,7 +171,7 @@ namespace Garsaro.Tests.MobileApp
             e.GetObjectData(copy, new StreamingContext());
 #pragma warning restore SYSLIB0051
             var back = new NanoServerException(copy, new StreamingContext());
-            Assert.Equal("Gate offline", back.Message);
+            Assert.Equal("Gate offline", ((Exception)back).Message);
             Assert.Equal("errors.gate", back.ErrorKey);
             Assert.Equal("error_generic", new NanoServerException(null, new StreamingContext()).ErrorKey);
         }

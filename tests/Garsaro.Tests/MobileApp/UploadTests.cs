@@ -52,10 +52,10 @@ namespace Garsaro.Tests.MobileApp
         }
 
         [Fact]
-        public void M4_MissingFileRetriesThenGivesNull()
+        public void M4_MissingFileRetriesThenThrows()
         {
             var missing = Path.Combine(CrossFileSystem.CacheFolder, "none.bin");
-            Assert.Null(CrossFileSystem.OpenRead(missing, 2, 10));
+            Assert.Throws<FileNotFoundException>(() => CrossFileSystem.OpenRead(missing, 2, 10));
             Assert.Throws<FileNotFoundException>(() => CrossFileSystem.OpenRead(missing));
         }
     }

@@ -6,7 +6,7 @@ namespace Garsaro.Model
     [Serializable]
     public class NanoServerException : Exception
     {
-        public String Message;
+        public override String Message { get; }
         public new Exception Exception;
         public String ErrorKey = "error_generic";
 

@@ -120,6 +120,7 @@ namespace Garsaro.Helpers
             JObject json = JsonConvert.DeserializeObject<JObject>(completerawlanguagetext);
 
             internaldict = json.Flatten().Where(n => !HandleFilter(n)).ToDictionary(n => n.Path, n => n.ToObject<string>());
+            phonePrefixes = json.Flatten().FirstOrDefault(HandleFilter)?.ToObject<List<string>>();
 
             RawJsonText = completerawlanguagetext;
             if (LanguageChanged != null) LanguageChanged();
@@ -238,7 +239,7 @@ namespace Garsaro.Helpers
                 {
                     try
                     {
-                        langitem = ConfigKeys.UserAppLanguage;
+                        langitem = ConfigKeys.UserAppLanguage ?? throw new InvalidOperationException("No language chosen");
                     }
                     catch
                     {

@@ -95,12 +95,16 @@ namespace Garsaro.MobileApp.Background
         IEnumerable<byte[]> ReadFiles(List<string> flist, long maxLength)
         {
             long currentLength = 0;
+            int read = 0;
             foreach (var f in flist)
             {
                 if (currentLength > maxLength) break;
                 yield return CrossFileSystem.ReadAll(f);
                 currentLength += CrossFileSystem.FileLength(f);
+                read++;
             }
+            // Only the files read are transmitted, and only those are committed
+            flist.RemoveRange(read, flist.Count - read);
         }
 
         int skipCount;

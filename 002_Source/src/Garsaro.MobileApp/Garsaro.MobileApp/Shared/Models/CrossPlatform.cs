@@ -152,7 +152,7 @@ namespace Garsaro.Helpers
                     }
                     catch
                     {
-                        retryCount--;
+                        if (--retryCount == 0) throw;
                         Task.Delay(retryDelay).Wait();
                     }
                 }
