@@ -118,24 +118,34 @@ namespace Android.Content
             StartedActivities.Add(intent);
         }
 
-        /// A service the device runs; BindService connects to it with this binder.
+        /// A service the device runs; BindService connects to it with this binder. A service that starts
+        /// again connects the bindings that are still there.
         public void RegisterService(ComponentName name, IBinder binder)
         {
-            lock (_services) _services[name] = binder;
+            foreach (var c in BoundTo(name, () => _services[name] = binder))
+                Task.Run(() => c.OnServiceConnected(name, binder));
         }
 
-        /// The service's process dies: its connections are told, and it can't be bound any more.
+        /// The service's process dies: its connections are told, and it can't be bound until it is
+        /// registered again. The bindings stay until they are unbound.
         public void StopRegisteredService(ComponentName name)
         {
-            List<IServiceConnection> conns;
+            foreach (var c in BoundTo(name, () => _services.Remove(name)))
+                c.OnServiceDisconnected(name);
+        }
+
+        List<IServiceConnection> BoundTo(ComponentName name, Action change)
+        {
             lock (_services)
             {
-                _services.Remove(name);
-                conns = _bound.Where(b => b.Item1.Equals(name)).Select(b => b.Item2).ToList();
-                _bound.RemoveAll(b => b.Item1.Equals(name));
+                change();
+                return _bound.Where(b => b.Item1.Equals(name)).Select(b => b.Item2).ToList();
             }
-            foreach (var c in conns)
-                c.OnServiceDisconnected(name);
+        }
+
+        public void UnbindService(IServiceConnection conn)
+        {
+            lock (_services) _bound.RemoveAll(b => b.Item2 == conn);
         }
 
         public bool BindService(Intent service, IServiceConnection conn, Bind flags)

@@ -157,6 +157,16 @@ namespace Garsaro.Tests.Droid
             Assert.Null(h.Messenger);
             Assert.Equal(new[] { ServiceConnectionState.Connecting, ServiceConnectionState.Connected, ServiceConnectionState.Disconnected }, states);
 
+            connected.Reset();
+            ctx.RegisterService(Addon, new Messenger(service).Binder);
+            h.Connect();
+            Assert.True(connected.Wait(5000));
+            Assert.NotNull(h.Messenger);
+            var settled = new ManualResetEventSlim();
+            looper.InvokeAsync(() => settled.Set());
+            Assert.True(settled.Wait(5000));
+            Assert.Equal(new[] { ServiceConnectionState.Connecting, ServiceConnectionState.Connected, ServiceConnectionState.Disconnected, ServiceConnectionState.Connecting, ServiceConnectionState.Connected }, states);
+
             var cts = new CancellationTokenSource();
             h.Run(cts.Token);
             cts.Cancel();
@@ -166,16 +176,17 @@ namespace Garsaro.Tests.Droid
         }
 
         [Fact]
-        public void D4_ServiceThatWontBindStaysConnecting()
+        public void D4_ServiceThatWontBindIsDisconnectedAndConnectTriesAgain()
         {
             var ctx = Platform.NewDevice();
             var states = new List<ServiceConnectionState>();
-            var h = new ServiceConnectionHandler(ctx, new CrossLooperHandler().CreateLooper(), Addon.PackageName, Addon.ClassName);
+            var looper = new CrossLooperHandler().CreateLooper();
+            var h = new ServiceConnectionHandler(ctx, looper, Addon.PackageName, Addon.ClassName);
             h.ConnectionStatusChanged += (s, st) => states.Add(st);
             h.Connect();
             h.Connect();
-            Thread.Sleep(300);
-            Assert.Equal(new[] { ServiceConnectionState.Connecting }, states);
+            looper.InvokeSync(() => { });
+            Assert.Equal(new[] { ServiceConnectionState.Connecting, ServiceConnectionState.Disconnected, ServiceConnectionState.Connecting, ServiceConnectionState.Disconnected }, states);
             Assert.Null(h.Messenger);
         }
     }

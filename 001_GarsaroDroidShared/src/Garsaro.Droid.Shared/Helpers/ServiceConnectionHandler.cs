@@ -57,7 +57,12 @@ namespace Garsaro.Droid.Shared.Helpers
                 var intent = new Intent();
                 var comp = new ComponentName(AppName, ServiceClass);
                 intent.SetComponent(comp);
-                Context.BindService(intent, ActiveConnection, Bind.AutoCreate);
+                if (!Context.BindService(intent, ActiveConnection, Bind.AutoCreate))
+                {
+                    ActiveConnection.Dispose();
+                    ActiveConnection = null;
+                    State = ServiceConnectionState.Disconnected;
+                }
             }
         }
         protected virtual void OnConnectionStatusChanged(ServiceConnectionState e)
@@ -74,6 +79,7 @@ namespace Garsaro.Droid.Shared.Helpers
                 }
                 else
                 {
+                    Context.UnbindService(ActiveConnection);
                     ActiveConnection.Dispose();
                     ActiveConnection = null;
                     State = ServiceConnectionState.Disconnected;
