@@ -8,13 +8,13 @@ namespace garsaro.shared.Tools
 {
     public static class DetectorInfoExtensions
     {
-        public static DetectorInfoMobile ParseDetectorInfoMobile(this JObject token, double TimeOffset, Action<Exception> parseErrors)
+        public static DetectorInfoMobile ParseDetectorInfoMobile(this JObject token, double timeOffset, Action<Exception> parseErrors)
         {
             DetectorInfoMobile detectorInfo = null;
             try
             {
                 detectorInfo = new DetectorInfoMobile();
-                detectorInfo.TimeOffset = TimeOffset * -1;
+                detectorInfo.TimeOffset = timeOffset * -1;
 
                 try
                 {
@@ -90,7 +90,7 @@ namespace garsaro.shared.Tools
                 }
                 try
                 {
-                    detectorInfo.CreatedDate = ((DateTime)token["CreatedDate"]).AddSeconds(TimeOffset);
+                    detectorInfo.CreatedDate = ((DateTime)token["CreatedDate"]).AddSeconds(timeOffset);
                 }
                 catch (Exception e)
                 {
@@ -131,40 +131,40 @@ namespace garsaro.shared.Tools
 
                 detectorInfo.Id = ObjectId.GenerateNewId();
 
-                var Location = token["Location"]?.ToObject<JObject>();
-                if (Location != null)
+                var location = token["Location"]?.ToObject<JObject>();
+                if (location != null)
                 {
                     detectorInfo.Location = new GPSLocationInfo();
-                    if (Location["Date"] != null)
+                    if (location["Date"] != null)
                     {
                         try
                         {
-                            detectorInfo.Location.Date = ((DateTime)Location["Date"]).AddSeconds(TimeOffset);
+                            detectorInfo.Location.Date = ((DateTime)location["Date"]).AddSeconds(timeOffset);
                         }
                         catch (Exception e)
                         {
-                            detectorInfo.Location.Date = (DateTime)Location["Date"];
+                            detectorInfo.Location.Date = (DateTime)location["Date"];
                             parseErrors?.Invoke(e);
                         }
                     }
 
-                    if (Location["Longitude"] != null)
-                        detectorInfo.Location.Longitude = (double)Location["Longitude"];
+                    if (location["Longitude"] != null)
+                        detectorInfo.Location.Longitude = (double)location["Longitude"];
 
-                    if (Location["Latitude"] != null)
-                        detectorInfo.Location.Latitude = (double)Location["Latitude"];
+                    if (location["Latitude"] != null)
+                        detectorInfo.Location.Latitude = (double)location["Latitude"];
 
-                    if (Location["Altitude"] != null)
-                        detectorInfo.Location.Altitude = (double)Location["Altitude"];
+                    if (location["Altitude"] != null)
+                        detectorInfo.Location.Altitude = (double)location["Altitude"];
 
-                    if (Location["Speed"] != null)
-                        detectorInfo.Location.Speed = (float)Location["Speed"];
+                    if (location["Speed"] != null)
+                        detectorInfo.Location.Speed = (float)location["Speed"];
 
-                    if (Location["Bearing"] != null)
-                        detectorInfo.Location.Bearing = (float)Location["Bearing"];
+                    if (location["Bearing"] != null)
+                        detectorInfo.Location.Bearing = (float)location["Bearing"];
 
-                    if (Location["Accuracy"] != null)
-                        detectorInfo.Location.Accuracy = (float)Location["Accuracy"];
+                    if (location["Accuracy"] != null)
+                        detectorInfo.Location.Accuracy = (float)location["Accuracy"];
                 }
 
                 if (token["MobileBag"] != null && !string.IsNullOrEmpty(token["MobileBag"].ToObject<string>()))
@@ -227,7 +227,7 @@ namespace garsaro.shared.Tools
                     {
                         try
                         {
-                            detectorInfo.RegistrationDate = ((DateTime?)token["RegistrationDate"]).Value.AddSeconds(TimeOffset);
+                            detectorInfo.RegistrationDate = ((DateTime?)token["RegistrationDate"]).Value.AddSeconds(timeOffset);
                         }
                         catch (Exception e)
                         {
@@ -264,13 +264,13 @@ namespace garsaro.shared.Tools
             return detectorInfo;
         }
 
-        public static AssetRecord ParseAssetRecord(this JObject GarsaRo)
+        public static AssetRecord ParseAssetRecord(this JObject garsaRo)
         {
             return new AssetRecord()
             {
-                M = GarsaRo["M"].ToString(),
-                R = (int)GarsaRo["R"],
-                D = (DateTime)(JValue)GarsaRo["D"],
+                M = garsaRo["M"].ToString(),
+                R = (int)garsaRo["R"],
+                D = (DateTime)(JValue)garsaRo["D"],
             };
         }
     }

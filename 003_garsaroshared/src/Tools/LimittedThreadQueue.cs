@@ -11,14 +11,14 @@ namespace garsaro.shared.Tools
     public class LimittedThreadQueue
     {
         public LimittedThreadQueue(int maxThreads) => _maxThreads = maxThreads;
-        ConcurrentQueue<queueElem> _queue = new ConcurrentQueue<queueElem>();
+        ConcurrentQueue<QueueElement> _queue = new ConcurrentQueue<QueueElement>();
         int _activeThreads;
         int _maxThreads;
 
         public Task<R> Submit<T, R>(Func<T, R> func, T state, CancellationToken token)
         {
             var tcs = new TaskCompletionSource<R>();
-            var elem = new queueElem<T, R>(func, state, tcs, token);
+            var elem = new QueueElement<T, R>(func, state, tcs, token);
             _queue.Enqueue(elem);
             if (Interlocked.Increment(ref _activeThreads) <= _maxThreads)
             {
@@ -35,12 +35,12 @@ namespace garsaro.shared.Tools
             return tcs.Task;
         }
 
-        abstract class queueElem
+        abstract class QueueElement
         {
             public abstract void Perform();
             public abstract Task Task { get; }
         }
-        class queueElem<T, R> : queueElem
+        class QueueElement<T, R> : QueueElement
         {
             Func<T, R> action;
             T state;
@@ -48,7 +48,7 @@ namespace garsaro.shared.Tools
             public TaskCompletionSource<R> tcs { get; private set; }
             public override Task Task => tcs.Task;
 
-            public queueElem(Func<T, R> a, T s, TaskCompletionSource<R> taskCompletion, CancellationToken cancellation)
+            public QueueElement(Func<T, R> a, T s, TaskCompletionSource<R> taskCompletion, CancellationToken cancellation)
             {
                 action = a;
                 state = s;
