@@ -105,9 +105,9 @@ namespace garsaro.shared
         [JsonConverter(typeof(ObjectIdConverter))]
         public ObjectId CreatedBy { get; set; }
 
-        public string MetaName => "service.serviceplans." + base.GetType().Name.Substring(11) + ".name";
+        public string MetaName => "service.serviceplans." + GetType().Name.Substring(nameof(ServicePlan).Length) + ".name";
 
-        public string MetaDescription => "service.serviceplans." + base.GetType().Name.Substring(11) + ".description";
+        public string MetaDescription => "service.serviceplans." + GetType().Name.Substring(nameof(ServicePlan).Length) + ".description";
         public long Version { get; set; }
 
         [Newtonsoft.Json.JsonIgnore]

@@ -101,7 +101,7 @@ namespace garsaro.shared.defcon
 	}
 
 	/// <summary>
-	/// DefconIncidente
+	/// DefconIncident
 	/// </summary>
 	[MongoCollectionName("Defcons")]
 	[MongoStrongTyped]
@@ -144,7 +144,7 @@ namespace garsaro.shared.defcon
 			}
 		}
 
-		#region transcient
+		#region transient
 		Action DefconResolver;
 
 
@@ -163,9 +163,7 @@ namespace garsaro.shared.defcon
 		/// <returns></returns>
 		protected override object InternalSave(CustomerContextBase ctx)
 		{
-			var context = ctx;
-
-			return context.SaveObject<DefconIncident>(this);
+			return ctx.SaveObject<DefconIncident>(this);
 		}
 
 		public void Resolve()

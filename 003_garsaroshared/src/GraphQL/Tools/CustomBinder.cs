@@ -7,7 +7,7 @@ using System.Reflection;
 namespace garsaro.shared.GraphQL.Tools
 {
 	/// <summary>
-	/// This serializer will forcne teh namespace to be of your choice
+	/// This serializer will force the namespace to be of your choice
 	/// </summary>
 	public class CustomBinder : ISerializationBinder
 	{

@@ -105,9 +105,7 @@ namespace garsaro.shared.GraphQL.Tools
                 serializer.Serialize(jsonWriter, obj, typeof(T));
             }
 
-            var xx = writer.ToString();
-
-            return xx;
+            return writer.ToString();
         }
 
         public static string FromGraphQLJson<T>(this T obj, int? applyLevel = null)
@@ -120,9 +118,7 @@ namespace garsaro.shared.GraphQL.Tools
                 serializer.Serialize(jsonWriter, obj, typeof(T));
             }
 
-            var xx = writer.ToString();
-
-            return xx;
+            return writer.ToString();
         }
 
         public static void FromGraphQLJson(this object obj, Stream output, int? applyLevel = null)
