@@ -6,7 +6,7 @@ using System.Collections.Concurrent;
 namespace garsaro.shared {
   /// <summary>
   /// A class that acts as boolean gate - only a single caller can get true.
-  /// Gaes to true when Enter() is called, otherwise false.
+  /// Goes to true when Enter() is called, otherwise false.
   /// Gates back to false when Leave() is called.
   /// implicit operator bool() returns true or false.
   /// </summary>

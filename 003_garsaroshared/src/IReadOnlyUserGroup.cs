@@ -17,12 +17,12 @@ namespace garsaro.shared
         IReadOnlyDictionary<string, IReadOnlyUserGroupSettingsValue> Settings { get; }
         string Name { get; }
         IReadOnlyList<IReadOnlyUserGroup> UserGroups { get; }
-        MongoDB.Bson.ObjectId Id { get;  }
-        IEnumerable<IReadOnlyUserGroup> FindGroupPath(MongoDB.Bson.ObjectId id);
+        ObjectId Id { get;  }
+        IEnumerable<IReadOnlyUserGroup> FindGroupPath(ObjectId id);
     }
     public interface IReadOnlyUserGroupRoot : IReadOnlyUserGroup
     {
         long Version { get; }
-        UserGroupSettingsTemplate GetSettings(MongoDB.Bson.ObjectId groupId, UserGroupSettingsTemplate template, bool showSystem);
+        UserGroupSettingsTemplate GetSettings(ObjectId groupId, UserGroupSettingsTemplate template, bool showSystem);
     }
 }

@@ -9,8 +9,8 @@ namespace garsaro.shared
         UserGroupLockedRead LockForRead();
         UserGroupLockedRead LockForReadUpgradeable();
         UserGroupLockedWrite LockForWrite();
-        UserGroupSettingsTemplate GetSettings(MongoDB.Bson.ObjectId groupId, UserGroupSettingsTemplate template, bool showSystem);
-        MongoDB.Bson.ObjectId Id { get; }
+        UserGroupSettingsTemplate GetSettings(ObjectId groupId, UserGroupSettingsTemplate template, bool showSystem);
+        ObjectId Id { get; }
         long Version { get; }
         UserGroupRoot GetCopy();
     }

@@ -10,16 +10,16 @@ namespace garsaro.shared
         Dictionary<string, UserGroupSettingsValue> Settings { get; set; }
         string Name { get; set; }
         List<UserGroup> UserGroups { get; set; }
-        MongoDB.Bson.ObjectId Id { get; set; }
+        ObjectId Id { get; set; }
         bool AddGroup(UserGroup grp);
-        bool RemoveGroup(MongoDB.Bson.ObjectId id);
-        IEnumerable<UserGroup> FindGroupPath(MongoDB.Bson.ObjectId id);
+        bool RemoveGroup(ObjectId id);
+        IEnumerable<UserGroup> FindGroupPath(ObjectId id);
     }
     public interface IUserGroupRoot : IUserGroup
     {
         long Version { get; set; }
-        bool AddGroup(MongoDB.Bson.ObjectId parent, UserGroup grp);
-        UserGroupSettingsValue ResetSetting(MongoDB.Bson.ObjectId groupId, string settingID);
-        UserGroupSettingsValue UpdateSetting(MongoDB.Bson.ObjectId groupId, string settingID, UserGroupSettingsValue value);
+        bool AddGroup(ObjectId parent, UserGroup grp);
+        UserGroupSettingsValue ResetSetting(ObjectId groupId, string settingID);
+        UserGroupSettingsValue UpdateSetting(ObjectId groupId, string settingID, UserGroupSettingsValue value);
     }
 }

@@ -63,12 +63,12 @@ namespace garsaro.shared
         {
             if (_instance != null)
             {
-            if (_upgradeable)
-                _instance.UserGroupLock.ExitUpgradeableReadLock();
-            else
-                _instance.UserGroupLock.ExitReadLock();
-            _instance = null;
-        }
+                if (_upgradeable)
+                    _instance.UserGroupLock.ExitUpgradeableReadLock();
+                else
+                    _instance.UserGroupLock.ExitReadLock();
+                _instance = null;
+            }
         }
     }
 }

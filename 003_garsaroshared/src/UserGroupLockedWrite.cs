@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using MongoDB.Bson;
 
 namespace garsaro.shared {
   public class UserGroupLockedWrite : IUserGroupRoot, IDisposable {
@@ -10,7 +11,7 @@ namespace garsaro.shared {
       Instance = instance;
     }
 
-    public MongoDB.Bson.ObjectId Id { get => Instance.Id; set => Instance.Id = value; }
+    public ObjectId Id { get => Instance.Id; set => Instance.Id = value; }
     public string Name { get => Instance.Name; set => Instance.Name = value; }
     public Dictionary<string, UserGroupSettingsValue> Settings { get => Instance.Settings; set => Instance.Settings = value; }
     public List<UserGroup> UserGroups { get => Instance.UserGroups; set => Instance.UserGroups = value; }
@@ -21,7 +22,7 @@ namespace garsaro.shared {
       return Instance.AddGroup(grp);
     }
     
-    public bool AddGroup(MongoDB.Bson.ObjectId parent, UserGroup grp) {
+    public bool AddGroup(ObjectId parent, UserGroup grp) {
       return Instance.AddGroup(parent, grp);
     }
 
@@ -33,24 +34,24 @@ namespace garsaro.shared {
       }
     }
 
-    public IEnumerable<UserGroup> FindGroupPath(MongoDB.Bson.ObjectId id) {
+    public IEnumerable<UserGroup> FindGroupPath(ObjectId id) {
       return Instance.FindGroupPath(id);
     }
 
 
-    public bool RemoveGroup(MongoDB.Bson.ObjectId id) {
+    public bool RemoveGroup(ObjectId id) {
       return Instance.RemoveGroup(id);
     }
 
-    public UserGroupSettingsValue ResetSetting(MongoDB.Bson.ObjectId groupId, string settingID) {
+    public UserGroupSettingsValue ResetSetting(ObjectId groupId, string settingID) {
       return Instance.ResetSetting(groupId, settingID);
     }
 
-    public UserGroupSettingsValue UpdateSetting(MongoDB.Bson.ObjectId groupId, string settingID, UserGroupSettingsValue value) {
+    public UserGroupSettingsValue UpdateSetting(ObjectId groupId, string settingID, UserGroupSettingsValue value) {
       return Instance.UpdateSetting(groupId, settingID, value);
     }
 
-    public UserGroupSettingsValue SetIsVisible(MongoDB.Bson.ObjectId groupId, string settingID, bool isVisible) {
+    public UserGroupSettingsValue SetIsVisible(ObjectId groupId, string settingID, bool isVisible) {
       return Instance.SetIsVisible(groupId, settingID, isVisible);
     }
 

@@ -17,7 +17,7 @@ namespace garsaro.shared.Attributes
 
         public GattServiceAttribute(string uuid)
         {
-            UUID = new garsaro.shared.GateModel.UUID128(uuid);
+            UUID = new UUID128(uuid);
         }
 
         public static TypeInfo FindImplementor(TypeInfo info,Guid uuid)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
@@ -9,7 +10,7 @@ namespace garsaro.shared.Attributes
     {
         public static readonly IgnoreContractResolver<T> Instance = new IgnoreContractResolver<T>();
 
-        protected override JsonProperty CreateProperty(global::System.Reflection.MemberInfo member, MemberSerialization memberSerialization)
+        protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
         {
             var prop = base.CreateProperty(member, memberSerialization);
             var p = prop.AttributeProvider.GetAttributes(false).Where(n => n.GetType() == typeof(T)).FirstOrDefault();

@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 
 namespace garsaro.shared.BaseClasses
 {
     public interface IMongoExternalKeys
     {
         [Newtonsoft.Json.JsonIgnore]
-        global::System.Collections.Generic.List<string> ExternalKeys { get; set; }
+        List<string> ExternalKeys { get; set; }
         [Newtonsoft.Json.JsonIgnore]
         String ExternalBag { get; set; }
     }

@@ -4,7 +4,6 @@ using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using garsaro.shared.BaseClasses;
 using garsaro.shared.Attributes;
-using GattProperty = garsaro.shared.GateModel.GattProperty;
 
 namespace garsaro.shared.GateModel
 {
@@ -19,7 +18,7 @@ namespace garsaro.shared.GateModel
         [GattCharacteristic(0x3A02, Description = "MaxValueLength")]
         ushort MaxValueLength{ get;set; }
         [GattCharacteristic(0x3A04, Description = "Settings",Locked =GattProperty.write | GattProperty.read)]
-        [GateModel.ByteConverter(typeof(garsaro.shared.JsonByteConverter))]
+        [ByteConverter(typeof(JsonByteConverter))]
         GateSettings Settings{ get;set; }
         [GattCharacteristic(0x3A05,Locked=GattProperty.read|GattProperty.write)]
         bool Debug{ get;set; }
@@ -32,7 +31,7 @@ namespace garsaro.shared.GateModel
         [GattCharacteristic(0x3A09)]
         byte[] Unlock{ set; }
         [GattCharacteristic(0x3A0A, Description = "Status",Notify =true,Locked =GattProperty.read)]
-        [GateModel.ByteConverter(typeof(garsaro.shared.JsonByteConverter))]
+        [ByteConverter(typeof(JsonByteConverter))]
         GateStatus Status{ get; }
 #endregion
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Threading;
 
 namespace garsaro.shared.Tools
@@ -7,7 +8,7 @@ namespace garsaro.shared.Tools
     {
         public static void Read(Action<string> gotLine, CancellationToken cancellation)
         {
-            var builder = new global::System.Text.StringBuilder();
+            var builder = new StringBuilder();
             while (!cancellation.IsCancellationRequested)
             {
                 SpinWait.SpinUntil(() => cancellation.IsCancellationRequested || Console.KeyAvailable);
@@ -22,7 +23,7 @@ namespace garsaro.shared.Tools
                         break;
 
                     gotLine?.Invoke(builder.ToString());
-                    builder = new global::System.Text.StringBuilder();
+                    builder = new StringBuilder();
                     continue;
                 }
                 builder.Append(key.KeyChar);

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,12 +16,9 @@ namespace garsaro.shared.Tools
 
         public IEnumerator<IF> GetEnumerator() => List?.Select(n => (IF)(object)n)?.GetEnumerator();
 
-        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator() => List?.Select(n => (IF)(object)n)?.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => List?.Select(n => (IF)(object)n)?.GetEnumerator();
     }
-}
 
-namespace garsaro.shared.Tools
-{
     /// Helper class to show Dictionary<K, V> as IReadOnlyDictionary<K, IV> where IV is an interface of V
     public class DictionaryCast<K, V, IV> : IReadOnlyDictionary<K, IV> where V : IV
     {
@@ -46,6 +44,6 @@ namespace garsaro.shared.Tools
 
         public IEnumerator<KeyValuePair<K, IV>> GetEnumerator() => Dictionary?.Select(n => new KeyValuePair<K, IV>(n.Key, n.Value))?.GetEnumerator();
 
-        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

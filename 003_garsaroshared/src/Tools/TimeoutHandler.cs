@@ -118,7 +118,8 @@ namespace garsaro.shared.Tools
 		}
 
 		/// <summary>
-		/// Queue a timeout to be fires once at a specific date time.
+		/// Queue a timeout to be fired once at a specific date time.
+		/// </summary>
 		public ITimeoutHandle Schedule(DateTime when, ITimeout timedout, object state)
 		{
 			TimeoutElement temp;
@@ -131,14 +132,15 @@ namespace garsaro.shared.Tools
 		}
 
 		/// <summary>
-		/// Queue a timeout to be fires once at a specific date time.
+		/// Queue a timeout to be fired once at a specific date time.
+		/// </summary>
 		public ITimeoutHandle Schedule(DateTime when, Action<object, object> timedOut, object state)
 		{
 			return Schedule(when, new TimeoutAction() { OnTimedout = timedOut }, state);
 		}
 
 		/// <summary>
-		/// Queue a timeout to be fires once at a specific date time.
+		/// Queue a timeout to be fired once at a specific date time.
 		/// </summary>
 		/// <param name="when"></param>
 		/// <param name="timedout"></param>
@@ -156,7 +158,7 @@ namespace garsaro.shared.Tools
 		}
 
 		/// <summary>
-		/// Queue a timeout to be fires once at a specific date time.
+		/// Queue a timeout to be fired once at a specific date time.
 		/// </summary>
 		/// <param name="when"></param>
 		/// <param name="timedOut"></param>

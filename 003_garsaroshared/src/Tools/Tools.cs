@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace garsaro.shared.Tools
 {
-    public delegate Task<T> ConcurrentObjectFactory<T>(global::System.Action done);
+    public delegate Task<T> ConcurrentObjectFactory<T>(Action done);
     public interface ICapacitorTask
     {
         Task Perform(ICapacitorTask task);

@@ -14,20 +14,20 @@ namespace garsaro.shared.Transport
 {
     public interface IMessageBaseReadOnly
     {
-        global::System.Action<Newtonsoft.Json.Linq.JObject> CommandResult { get;  }
-        MongoDB.Bson.ObjectId CustomerId { get; }
-        global::System.Action<global::System.Exception> DeliveryFailed { get; }
-        global::System.Action DeliverySuccess { get; }
-        global::System.DateTime MessageCenterTimestamp { get; }
+        Action<JObject> CommandResult { get;  }
+        ObjectId CustomerId { get; }
+        Action<Exception> DeliveryFailed { get; }
+        Action DeliverySuccess { get; }
+        DateTime MessageCenterTimestamp { get; }
         bool RequireClientAknDelivered { get; }
         bool RequireClientAknView { get; }
         bool RequireClientCommandResult { get; }
         MessageStatus Status { get; }
-        global::System.TimeSpan TimeOutSpan { get; }
+        TimeSpan TimeOutSpan { get; }
         object TransportRef { get; }
-        garsaro.shared.User User { get; }
-        global::System.Action ViewedOnDevice { get; }
-        global::System.Action DeletedOnDevice { get; }
-        MongoDB.Bson.ObjectId Id { get; }
+        User User { get; }
+        Action ViewedOnDevice { get; }
+        Action DeletedOnDevice { get; }
+        ObjectId Id { get; }
     }
 }

@@ -39,7 +39,7 @@ namespace garsaro.shared.Transport
         StartScanner = 5
     }
 
-    public interface IPushMessageReadOnly:garsaro.shared.Transport.IMessageBaseReadOnly
+    public interface IPushMessageReadOnly : IMessageBaseReadOnly
     {
         string From { get; }
         string Title { get; }
