@@ -24,10 +24,9 @@ namespace Garsaro.Helpers
 
         static string _activateurl = "";
 
-        internal static async Task<string> gs()
+        internal static async Task<string> ReadEmbeddedLanguage()
         {
-            var _assembly = Assembly.GetExecutingAssembly();
-            Stream stream = _assembly.GetManifestResourceStream("Garsaro.MobileApp.Shared.language-en.json");
+            Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Garsaro.MobileApp.Shared.language-en.json");
             if (stream != null)
             {
                 using (var reader = new StreamReader(stream))
@@ -40,7 +39,7 @@ namespace Garsaro.Helpers
                 throw new Exception("No language embedded in application");
             }
         }
-        internal static async Task<string> gt()
+        internal static async Task<string> ReadCachedLanguage()
         {
             var filename = System.IO.Path.Combine(CrossFileSystem.CacheFolder, "text.json");
 
@@ -101,7 +100,7 @@ namespace Garsaro.Helpers
                 }
             };
 
-                return JsonConvert.SerializeObject(addons);
+            return JsonConvert.SerializeObject(addons);
         }
         
         public static event Action LanguageChanged;
@@ -133,26 +132,26 @@ namespace Garsaro.Helpers
             {
                 if (ConfigKeys.UserAppLanguage!=null)
                 {
-                    lngjson = await gt();
+                    lngjson = await ReadCachedLanguage();
                     if (lngjson != null)
                     {
                         ParseJsonToDict(lngjson);
                     }
                     else
                     {
-                        lngjson = await gs();
+                        lngjson = await ReadEmbeddedLanguage();
                         ParseJsonToDict(lngjson);
                     }
                 }
                 else
                 {
-                    lngjson = await gs();
+                    lngjson = await ReadEmbeddedLanguage();
                     ParseJsonToDict(lngjson);
                 }
             }
             catch (Exception exc)
             {
-                lngjson = await gs();
+                lngjson = await ReadEmbeddedLanguage();
                 ParseJsonToDict(lngjson);
             }
         }
@@ -372,7 +371,7 @@ namespace Garsaro.Helpers
                     temp.LanguageCode = key;
                     temp.LanguageFriendlyNameInEnglish = o[key]["languagefriendlyen"].ToString();
                     temp.LanguageFriendlyNameLocal = o[key]["languagefriendly"].ToString();
-                    temp.Bcp47list = o[key]["bcp47list"].ToObject(typeof(string[])) as string[];
+                    temp.Bcp47list = o[key]["bcp47list"].ToObject<string[]>();
 
                     Items.Add(temp);
                 }

@@ -77,25 +77,25 @@ namespace Garsaro.Helpers
 
 	public class ExecQueue<T>
 	{
-		private class execItem
+		private class ExecItem
 		{
 			public Action<T> Action;
 			public T Arg;
 		}
-		private Queue<execItem> execQueue;
+		private Queue<ExecItem> execQueue;
 		private Task execQueueTask;
 		public void Exec(Action<T> action, T state)
 		{
 			lock (this) {
 				if (execQueue == null) {
-					execQueue = new Queue<execItem> ();
+					execQueue = new Queue<ExecItem> ();
 				}
 
-				execQueue.Enqueue (new execItem () { Action = action, Arg = state });
+				execQueue.Enqueue (new ExecItem () { Action = action, Arg = state });
 
 				if (execQueueTask == null) {
 					execQueueTask = Task.Factory.StartNew (() => {
-						Queue<execItem> q = null;
+						Queue<ExecItem> q = null;
 
 						do {
 							lock (this) {

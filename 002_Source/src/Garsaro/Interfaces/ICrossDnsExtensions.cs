@@ -1,6 +1,6 @@
 namespace Garsaro.Interfaces
 {
-    public static class ICrossHttpClientExtensions
+    public static class ICrossDnsExtensions
     {
         public static string GetHost(this ICrossDns self, string uri)
         {

@@ -3,7 +3,7 @@ using System.IO;
 namespace Garsaro.Interfaces {
     public static class ICrossStreamExtension {
         public static Stream AsStream(this ICrossStream stream) {
-            return new ICrossStreamWrapper(stream);
+            return new CrossStreamWrapper(stream);
         }
     }
 }

@@ -19,11 +19,11 @@ namespace Garsaro.Interfaces
     }
 
     /// A Stream over an ICrossStream.
-    public class ICrossStreamWrapper : Stream
+    public class CrossStreamWrapper : Stream
     {
         readonly ICrossStream _stream;
 
-        public ICrossStreamWrapper(ICrossStream stream)
+        public CrossStreamWrapper(ICrossStream stream)
         {
             _stream = stream;
         }

@@ -18,7 +18,7 @@ namespace Garsaro.MobileApp.Background
     [NanoPlatformImplementation(typeof(IScanDataUploader))]
     public class ScanDataQueue : ScanDataUploader
     {
-        int uploadThrottle { get { return ConfigKeys.GetSetting<int>(ConfigKeys.BackgroundUploadThrottle, 6); } }
+        int UploadThrottle { get { return ConfigKeys.GetSetting<int>(ConfigKeys.BackgroundUploadThrottle, 6); } }
         public async Task<ScanDataUploadResult> TransmitFiles(List<string> files)
         {
 
@@ -116,7 +116,7 @@ namespace Garsaro.MobileApp.Background
                 skipCount--;
                 if (skipCount <= 0 || cWifi)
                 {
-                    skipCount = uploadThrottle;
+                    skipCount = UploadThrottle;
                     var rt = await TransmitFiles(d);
                     if (rt.Error == null)
                     {
