@@ -224,7 +224,7 @@ namespace Garsaro.Helpers
         {
             get
             {
-                long phone = System.Int64.MaxValue;
+                long phone = Int64.MaxValue;
                 try
                 {
                     phone = Int64.Parse(PhoneNumber);
@@ -270,7 +270,7 @@ namespace Garsaro.Helpers
                 }
                 else
                 {
-                    changed = settings.Select(n => n).ToList();
+                    changed = settings.ToList();
                 }
                 foreach (var i in changed)
                 {

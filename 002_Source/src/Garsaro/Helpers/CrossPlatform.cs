@@ -43,7 +43,7 @@ namespace Garsaro.Helpers
             {
                 if (!isInitialized)
                 {
-                    var str = ConfigKeys.Current.GetValueOrDefault<string>(_key); ;
+                    var str = ConfigKeys.Current.GetValueOrDefault<string>(_key);
                     if (str != null)
                     {
                         _obj = JsonConvert.DeserializeObject<T>(str);
@@ -265,7 +265,7 @@ namespace Garsaro.Helpers
         public static async Task<T> Async<T>(Func<T> func)
         {
             return await Task.Run(func);
-      }
+        }
 
 
     }

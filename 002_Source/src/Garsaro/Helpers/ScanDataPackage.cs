@@ -6,6 +6,8 @@ using garsaro.shared;
 using Newtonsoft.Json;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Garsaro.Model;
 
 namespace Garsaro.Helpers
@@ -115,7 +117,7 @@ namespace Garsaro.Helpers
         string _url;
         int cycle;
 
-        public long MaxPayload => (long)Int64.MaxValue;
+        public long MaxPayload => Int64.MaxValue;
 
         public double LastRatio { get; set; } = 20000;
 
@@ -124,20 +126,20 @@ namespace Garsaro.Helpers
             _url = IScanDataUploaderExtension.ScandataUploadUrl;
         }
 
-        async System.Threading.Tasks.Task<ScanDataUploadResult> UploadInternal(byte[] data, System.Threading.CancellationToken? cancel = null, string serverUrl = null)
+        async Task<ScanDataUploadResult> UploadInternal(byte[] data, CancellationToken? cancel = null, string serverUrl = null)
         {
             Exception error = null;
             byte[] result = null;
 
             string uri = (serverUrl ?? _url) + "&v=" + ConfigKeys.Version.ToString();
 
-            var timeout = (int)ConfigKeys.GetSetting<int>(ConfigKeys.BackgroundUploadTimeout, 4, true);
+            var timeout = ConfigKeys.GetSetting<int>(ConfigKeys.BackgroundUploadTimeout, 4, true);
             var hc = new Helpers.Webhelpers.CrossHttpClient(TimeSpan.FromSeconds(timeout));
             var d1 = DateTime.Now;
             try
             {
                 if (cancel != null)
-                    result = await hc.PostAsync(uri + "&localtime=" + Helpers.Webhelpers.HttpUtillity.UrlEncode(d1.ToString("o")), data, (System.Threading.CancellationToken)cancel, false);
+                    result = await hc.PostAsync(uri + "&localtime=" + Helpers.Webhelpers.HttpUtillity.UrlEncode(d1.ToString("o")), data, cancel.Value, false);
                 else
                     result = await hc.PostAsync(uri + "&localtime=" + Helpers.Webhelpers.HttpUtillity.UrlEncode(d1.ToString("o")), data, false);
             }
@@ -152,12 +154,12 @@ namespace Garsaro.Helpers
             return new ScanDataUploadResult(error, LastRatio, result);
         }
 
-        public async System.Threading.Tasks.Task<ScanDataUploadResult> Upload(byte[] data, string serverUrl = null)
+        public async Task<ScanDataUploadResult> Upload(byte[] data, string serverUrl = null)
         {
             return await UploadInternal(data, null, serverUrl);
         }
 
-        public async System.Threading.Tasks.Task<ScanDataUploadResult> UploadDirect(Model.AssetRecord[] result, LocationInfo location, System.Threading.CancellationToken cancel, string serverUrl = null)
+        public async Task<ScanDataUploadResult> UploadDirect(Model.AssetRecord[] result, LocationInfo location, CancellationToken cancel, string serverUrl = null)
         {
             var sres = await UploadInternal(PackageDirect(result, location, serverUrl == default), cancel, serverUrl);
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 namespace Garsaro.Helpers
 {
     public static class Utility
@@ -43,13 +43,13 @@ namespace Garsaro.Helpers
             }
         }
 
-        public static IEnumerable<Newtonsoft.Json.Linq.JToken> Flatten(this Newtonsoft.Json.Linq.JObject obj)
+        public static IEnumerable<JToken> Flatten(this JObject obj)
         {
             foreach (var o in obj)
             {
-                if (o.Value is Newtonsoft.Json.Linq.JObject)
+                if (o.Value is JObject child)
                 {
-                    var ochildren = Flatten((Newtonsoft.Json.Linq.JObject)o.Value);
+                    var ochildren = Flatten(child);
                     foreach (var ch in ochildren)
                     {
                         yield return ch;

@@ -25,16 +25,16 @@ namespace Garsaro.Interfaces
 
         public static void RequestExcludeBatteryOptimization(this IBTLEScanner scanner, BTLEPermissionGranted granted)
         {
-            if (scanner is IBTLEScannerExtended)
-                (scanner as IBTLEScannerExtended)?.RequestExcludeBatteryOptimization(granted);
+            if (scanner is IBTLEScannerExtended extended)
+                extended.RequestExcludeBatteryOptimization(granted);
             else
                 granted?.Invoke(true);
         }
 
         public static bool GetIsHuawei(this IBTLEScanner scanner)
         {
-            if (scanner is IBTLEScannerExtended)
-                return (scanner as IBTLEScannerExtended).IsHuawei;
+            if (scanner is IBTLEScannerExtended extended)
+                return extended.IsHuawei;
             else
                 return false;
         }
@@ -60,9 +60,9 @@ namespace Garsaro.Interfaces
 
         public static void RequestDeviceAdmin(this IBTLEScanner scanner, Action<bool> done)
         {
-            if (scanner is IBTLEScannerExtended)
+            if (scanner is IBTLEScannerExtended extended)
             {
-                (scanner as IBTLEScannerExtended).RequestDeviceAdmin(done);
+                extended.RequestDeviceAdmin(done);
             }
             else
                 done(true);
@@ -70,9 +70,9 @@ namespace Garsaro.Interfaces
 
         public static void ActivateKnoxLicense(this IBTLEScanner scanner, Action<bool> done)
         {
-            if (scanner is IBTLEScannerExtended)
+            if (scanner is IBTLEScannerExtended extended)
             {
-                (scanner as IBTLEScannerExtended).ActivateKnoxLicense(done);
+                extended.ActivateKnoxLicense(done);
             }
             else
                 done(true);

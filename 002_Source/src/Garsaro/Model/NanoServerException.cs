@@ -7,7 +7,7 @@ namespace Garsaro.Model
     public class NanoServerException : Exception
     {
         public override String Message { get; }
-        public new Exception Exception;
+        public Exception Exception;
         public String ErrorKey = "error_generic";
 
         public NanoServerException(SerializationInfo info, StreamingContext context)

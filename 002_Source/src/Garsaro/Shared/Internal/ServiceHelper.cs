@@ -6,7 +6,7 @@ namespace Garsaro.Shared.Internal
 {
     public class ServiceHelper : ServiceHelperBase<ServiceHelper>
     {
-        public new static ICrossTcpClient NewTcpClient
+        public static ICrossTcpClient NewTcpClient
         {
             get { return Instance.CreateTcpClient(); }
         }

@@ -13,7 +13,7 @@ namespace Garsaro.MobileApp.Shared.Interfaces
         {
             if (!status.GpsSupported)
                 return false;
-            if (ServiceHelperBase<Garsaro.Shared.Internal.ServiceHelper>.InBackground)
+            if (ServiceHelper.InBackground)
                 return status.LocationAllowedBackground;
             // If not running or asking location in background we want foreground location permissions
             return status.LocationAllowed;
