@@ -18,7 +18,7 @@ namespace Garsaro.Droid.Shared.Helpers
 
         public LocationListener()
         {
-            LocationManager = (LocationManager)Application.Context.GetSystemService("location");
+            LocationManager = (LocationManager)Application.Context.GetSystemService(Context.LocationService);
         }
 
         public void OnLocationChanged(Location location)

@@ -119,7 +119,7 @@ namespace Garsaro.Droid.Shared.Helpers
                     localList = new List<PermissionState>();
                     group = newGroup;
                 }
-                localList.Add(new PermissionState(packageName ?? ctx.PackageName, p.Name, permission(p.Name, packageName, ctx), p.ProtectionLevel, p));
+                localList.Add(new PermissionState(packageName ?? ctx.PackageName, p.Name, PermissionGranted(p.Name, packageName, ctx), p.ProtectionLevel, p));
             }
             if (localList != null)
             {
@@ -170,7 +170,7 @@ namespace Garsaro.Droid.Shared.Helpers
                 ctx.StartActivity(query);
             }
         }
-        static bool permission(string permission, string packageName, Context ctx)
+        static bool PermissionGranted(string permission, string packageName, Context ctx)
         {
             if (packageName == null)
             {

@@ -43,10 +43,6 @@ namespace Garsaro.Droid.Shared.Helpers
             Queue = looper;
         }
 
-        void Queue_Error(object sender, Exception e)
-        {
-        }
-
         protected void InternalConnect()
         {
             if (State == ServiceConnectionState.Disconnected)

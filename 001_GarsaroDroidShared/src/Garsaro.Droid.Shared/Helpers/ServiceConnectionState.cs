@@ -9,5 +9,5 @@ namespace Garsaro.Droid.Shared.Helpers
         Disconnected,
         Connecting,
         Connected
-    };
+    }
 }

@@ -21,8 +21,7 @@ namespace Garsaro.Droid.Shared.Helpers
         {
             if(Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
-                var pm = AppContext.GetSystemService(Context.PowerService) as PowerManager;
-                return (!pm.IsIgnoringBatteryOptimizations(Garsaro.Droid.DroidConsts.ForegroundApp));
+                return !PowerManager.IsIgnoringBatteryOptimizations(DroidConsts.ForegroundApp);
             }
             return null;
         }
@@ -31,8 +30,7 @@ namespace Garsaro.Droid.Shared.Helpers
         {
             if(Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
-                var pm = AppContext.GetSystemService(Context.PowerService) as PowerManager;
-                return (pm.IsDeviceIdleMode);
+                return PowerManager.IsDeviceIdleMode;
             }
             return null;
         }
@@ -41,8 +39,7 @@ namespace Garsaro.Droid.Shared.Helpers
         {
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
-                var pm = AppContext.GetSystemService(Context.PowerService) as PowerManager;
-                return (pm.IsPowerSaveMode);
+                return PowerManager.IsPowerSaveMode;
             }
             return null;
         }
@@ -52,7 +49,7 @@ namespace Garsaro.Droid.Shared.Helpers
             var dpm = AppContext.GetSystemService(Context.DevicePolicyService) as DevicePolicyManager;
             if (dpm.ActiveAdmins != null)
             {
-                return dpm.ActiveAdmins.Where(n => n.ClassName == Garsaro.Droid.DroidConsts.NanoDeviceAdminReceiverClassName).Count() > 0;
+                return dpm.ActiveAdmins.Where(n => n.ClassName == DroidConsts.NanoDeviceAdminReceiverClassName).Count() > 0;
             }
             else
             {
@@ -135,7 +132,7 @@ namespace Garsaro.Droid.Shared.Helpers
 
             try
             {
-                model.GpsEnabled = (LocationManager).IsProviderEnabled(LocationManager.GpsProvider);
+                model.GpsEnabled = LocationManager.IsProviderEnabled(LocationManager.GpsProvider);
                 model.GpsSupported = true;
             }
             catch (Exception)
@@ -147,7 +144,7 @@ namespace Garsaro.Droid.Shared.Helpers
 
             try
             {
-                model.NetworkAvailable = (ConnectivityManager.ActiveNetworkInfo == null) ? false : true;
+                model.NetworkAvailable = ConnectivityManager.ActiveNetworkInfo != null;
             }
             catch (Exception)
             {
@@ -165,12 +162,12 @@ namespace Garsaro.Droid.Shared.Helpers
 
             try
             {
-                model.PhoneDevice = Android.OS.Build.Device;
+                model.PhoneDevice = Build.Device;
                 model.PhoneModel = Build.Model;
-                model.PhoneProduct = Android.OS.Build.Product;
-                model.PhoneBrand = Android.OS.Build.Brand;
+                model.PhoneProduct = Build.Product;
+                model.PhoneBrand = Build.Brand;
                 model.PhoneReleaseVersion = Build.VERSION.Release;
-                model.PhoneManufacturer = Android.OS.Build.Manufacturer;
+                model.PhoneManufacturer = Build.Manufacturer;
             }
             catch (Exception) { }
 
@@ -193,7 +190,7 @@ namespace Garsaro.Droid.Shared.Helpers
             {
                 model.BatteryOptimized = IsBatteryOptimized();
             }
-            catch(Exception) { };
+            catch(Exception) { }
 
             try
             {
@@ -222,7 +219,7 @@ namespace Garsaro.Droid.Shared.Helpers
             try
             {
                 var pm = AppContext.PackageManager;
-                pm.GetPackageGids("com.garsaro.addon");
+                pm.GetPackageGids(DroidConsts.BackgroundApp);
                 return true;
             }
             catch
@@ -240,7 +237,7 @@ namespace Garsaro.Droid.Shared.Helpers
                     return Garsaro.Helpers.AddOnState.NotInstalled;
                 }
 
-                if (PackageHelpers.PermissionGroupsInfo(AppContext, "com.garsaro.addon").All(p => p.Granted))
+                if (PackageHelpers.PermissionGroupsInfo(AppContext, DroidConsts.BackgroundApp).All(p => p.Granted))
                 {
                     return Garsaro.Helpers.AddOnState.Active;
                 }

@@ -26,7 +26,7 @@ namespace Garsaro.Droid.Implementation
     }
     public class PlatformResolver : IPlatformResolver
     {
-        ConcurrentDictionary<Type, object> _singleTons = new ConcurrentDictionary<Type, object>();
+        ConcurrentDictionary<Type, object> _singletons = new ConcurrentDictionary<Type, object>();
 
         public EventHandler<NanoAppState> StateChange { get; set; }
 
@@ -85,7 +85,7 @@ namespace Garsaro.Droid.Implementation
                 switch (type)
                 {
                     case PlatformResolveType.Singleton:
-                        obj = _singleTons.GetOrAdd(typeof(T), (t) => Activator.CreateInstance(impl));
+                        obj = _singletons.GetOrAdd(typeof(T), (t) => Activator.CreateInstance(impl));
                         break;
                     default:
                         obj = Activator.CreateInstance(impl);
