@@ -97,12 +97,12 @@ namespace garsaro.shared.Tools
 		/// <returns>Timeout handle to be used with CancelTimeout</returns>
 		public ITimeoutHandle Timeout(double delay, ITimeout timedout, object state)
 		{
-			TimeoutElement temp;
+			TimeoutElement element;
 
-			lock (this) _timeoutList.AddSorted(temp = new TimeoutElement(this) { time = DateTime.UtcNow + TimeSpan.FromMilliseconds(delay), timeout = timedout, state = state });
+			lock (this) _timeoutList.AddSorted(element = new TimeoutElement(this) { time = DateTime.UtcNow + TimeSpan.FromMilliseconds(delay), timeout = timedout, state = state });
 
 			ProcessTimeout();
-			return temp;
+			return element;
 		}
 
 		/// <summary>
@@ -122,13 +122,13 @@ namespace garsaro.shared.Tools
 		/// </summary>
 		public ITimeoutHandle Schedule(DateTime when, ITimeout timedout, object state)
 		{
-			TimeoutElement temp;
+			TimeoutElement element;
 
-			lock (this) _timeoutList.AddSorted(temp = new TimeoutElement(this) { time = when, timeout = timedout, state = state });
+			lock (this) _timeoutList.AddSorted(element = new TimeoutElement(this) { time = when, timeout = timedout, state = state });
 
 			ProcessTimeout();
 
-			return temp;
+			return element;
 		}
 
 		/// <summary>
@@ -148,13 +148,13 @@ namespace garsaro.shared.Tools
 		/// <returns></returns>
 		public ITimeoutHandle Schedule(DateTimeOffset when, ITimeout timedout, object state)
 		{
-			TimeoutElement temp;
+			TimeoutElement element;
 
-			lock (this) _timeoutList.AddSorted(temp = new TimeoutElement(this) { time = when, timeout = timedout, state = state });
+			lock (this) _timeoutList.AddSorted(element = new TimeoutElement(this) { time = when, timeout = timedout, state = state });
 
 			ProcessTimeout();
 
-			return temp;
+			return element;
 		}
 
 		/// <summary>
@@ -190,12 +190,12 @@ namespace garsaro.shared.Tools
 		/// <param name="handle">Handle from Timeout</param>
 		public void CancelTimeout(object handle)
 		{
-			var temp = handle as TimeoutElement;
-			temp.cancelled = true;
+			var element = handle as TimeoutElement;
+			element.cancelled = true;
 
 			lock (this)
 			{
-				_timeoutList.Remove(temp);
+				_timeoutList.Remove(element);
 			}
 		}
 
