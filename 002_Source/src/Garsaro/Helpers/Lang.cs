@@ -346,7 +346,7 @@ namespace Garsaro.Helpers
         public static async Task<ObservableCollection<LanguageItem>> LoadLanguageItems()
         {
             
-            ObservableCollection<LanguageItem> Items = new ObservableCollection<LanguageItem>();
+            ObservableCollection<LanguageItem> items = new ObservableCollection<LanguageItem>();
 
             using (HttpClient client = new HttpClient())
             {
@@ -367,17 +367,17 @@ namespace Garsaro.Helpers
                         key = x.Key;
                         break;
                     }
-                    LanguageItem temp = new LanguageItem();
-                    temp.LanguageCode = key;
-                    temp.LanguageFriendlyNameInEnglish = o[key]["languagefriendlyen"].ToString();
-                    temp.LanguageFriendlyNameLocal = o[key]["languagefriendly"].ToString();
-                    temp.Bcp47list = o[key]["bcp47list"].ToObject<string[]>();
+                    LanguageItem language = new LanguageItem();
+                    language.LanguageCode = key;
+                    language.LanguageFriendlyNameInEnglish = o[key]["languagefriendlyen"].ToString();
+                    language.LanguageFriendlyNameLocal = o[key]["languagefriendly"].ToString();
+                    language.Bcp47list = o[key]["bcp47list"].ToObject<string[]>();
 
-                    Items.Add(temp);
+                    items.Add(language);
                 }
             }
             
-            return Items;
+            return items;
         }
     }
 }
