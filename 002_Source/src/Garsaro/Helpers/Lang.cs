@@ -118,8 +118,9 @@ namespace Garsaro.Helpers
         {
             JObject json = JsonConvert.DeserializeObject<JObject>(completerawlanguagetext);
 
-            internaldict = json.Flatten().Where(n => !HandleFilter(n)).ToDictionary(n => n.Path, n => n.ToObject<string>());
-            phonePrefixes = json.Flatten().FirstOrDefault(HandleFilter)?.ToObject<List<string>>();
+            var tokens = json.Flatten().ToList();
+            internaldict = tokens.Where(n => !HandleFilter(n)).ToDictionary(n => n.Path, n => n.ToObject<string>());
+            phonePrefixes = tokens.FirstOrDefault(HandleFilter)?.ToObject<List<string>>();
 
             RawJsonText = completerawlanguagetext;
             if (LanguageChanged != null) LanguageChanged();
