@@ -55,11 +55,15 @@ namespace Garsaro.Droid.Shared.Helpers
                 intent.SetComponent(comp);
                 if (!Context.BindService(intent, ActiveConnection, Bind.AutoCreate))
                 {
-                    ActiveConnection.Dispose();
-                    ActiveConnection = null;
-                    State = ServiceConnectionState.Disconnected;
+                    DropConnection();
                 }
             }
+        }
+        void DropConnection()
+        {
+            ActiveConnection.Dispose();
+            ActiveConnection = null;
+            State = ServiceConnectionState.Disconnected;
         }
         protected virtual void OnConnectionStatusChanged(ServiceConnectionState e)
         {
@@ -76,9 +80,7 @@ namespace Garsaro.Droid.Shared.Helpers
                 else
                 {
                     Context.UnbindService(ActiveConnection);
-                    ActiveConnection.Dispose();
-                    ActiveConnection = null;
-                    State = ServiceConnectionState.Disconnected;
+                    DropConnection();
                 }
             });
         }
