@@ -110,9 +110,10 @@ namespace garsaro.shared {
           return Task.FromResult(true);
         } else {
           var tcs = new TaskCompletionSource<bool>();
-          cancel?.Register(() => {
+          var registration = cancel?.Register(() => {
             tcs.TrySetResult(false);
           });
+          tcs.Task.ContinueWith(t => registration?.Dispose());
           _waitQueue.Enqueue(tcs);
           return tcs.Task;
         }

@@ -44,7 +44,7 @@ namespace garsaro.shared.BaseClasses
 
             object retVal = null;
             JObject o = JToken.Load(reader) as JObject;
-            if (o != null && o.HasValues)
+            if (o != null)
             {
                 retVal = Activator.CreateInstance(objectType) as IDictionary;
 

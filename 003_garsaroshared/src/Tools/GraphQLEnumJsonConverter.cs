@@ -47,9 +47,9 @@ namespace garsaro.shared.Tools
                     return ConvertEnum(type, val);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                throw new Exception("Error trying to parse enum value");
+                throw new Exception("Error trying to parse enum value", ex);
             }
 
             throw new Exception("Unexception token trying to parse enum");

@@ -53,7 +53,8 @@ namespace garsaro.shared.Tools
                 action = a;
                 state = s;
                 tcs = taskCompletion;
-                cancellation.Register(() => tcs.TrySetCanceled());
+                var registration = cancellation.Register(() => tcs.TrySetCanceled());
+                tcs.Task.ContinueWith(t => registration.Dispose());
             }
             
             public override void Perform()

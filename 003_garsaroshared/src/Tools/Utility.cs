@@ -155,6 +155,7 @@ namespace garsaro.shared.Tools
 						yield return item;
 						foreach (var res in cres)
 							yield return res;
+						yield break;
 					}
 				}
 			}

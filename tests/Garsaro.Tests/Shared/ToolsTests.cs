@@ -320,7 +320,7 @@ namespace Garsaro.Tests.Shared
             var empty = JsonConvert.DeserializeObject<Ids>("{\"Id\":null,\"Maybe\":null,\"Names\":{}}");
             Assert.Equal(ObjectId.Empty, empty.Id);
             Assert.Null(empty.Maybe);
-            Assert.Null(empty.Names);
+            Assert.Empty(empty.Names);
             Assert.Contains("\"Maybe\":null", JsonConvert.SerializeObject(new Ids()));
         }
     }

@@ -19,13 +19,12 @@ namespace garsaro.shared.Model.Attributes
 
 		public static IEnumerable<PropertyInfo> GetProperties(Type type, ApiType t)
 		{
-			return type.GetProperties().Where(n => n.GetCustomAttribute<ApiAccessAttribute>() != null && ((int)n.GetCustomAttribute<ApiAccessAttribute>().ApiTypes & (int)t) != 0);
+			return type.GetProperties().Where(n => n.GetCustomAttributes<ApiAccessAttribute>().Any(a => ((int)a.ApiTypes & (int)t) != 0));
 		}
 
 		public static bool IsSupported(Type c, ApiType t)
 		{
-			var attr = c.GetCustomAttribute<ApiAccessAttribute>();
-			return attr != null && ((int)attr.ApiTypes & (int)t) != 0;
+			return c.GetCustomAttributes<ApiAccessAttribute>().Any(a => ((int)a.ApiTypes & (int)t) != 0);
 		}
 	}
 
