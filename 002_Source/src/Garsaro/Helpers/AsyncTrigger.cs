@@ -32,11 +32,11 @@ namespace Garsaro.Helpers
 				if (alreadyWaiting) {
 					return new AsyncTriggerResult() { State = AsyncTriggerResultState.Error };
 				}
-			}
 
-			alreadyWaiting = true;
-			cancel = false;
-			ev.Reset ();
+				alreadyWaiting = true;
+				cancel = false;
+				ev.Reset ();
+			}
 
 			return await Task.Run (() => {
 				ev.WaitOne ();

@@ -134,7 +134,7 @@ namespace Garsaro.Helpers
         public static string FindOnMapEnable = "app.findonmap.enable";
         public static string FindAssetEnable = "app.findasset.enable";
         public static string UsersEnable = "app.users.enable";
-        public static string LocationsEnable = "app.users.enable";
+        public static string LocationsEnable = "app.locations.enable";
         public static string FindNearByEnable = "app.findnearby.enable";
         public static string BrowseImagesEnable = "app.browseimages.enable";
         public static string GateConfigEnable = "app.gateconfiguration.enable";
@@ -366,7 +366,7 @@ namespace Garsaro.Helpers
         {
             get
             {
-                if (_customerid == null)
+                if (_customerid == null && !string.IsNullOrWhiteSpace(MobileBag))
                 {
                     _customerid = JsonConvert.DeserializeObject<MobileBag>(MobileBag).C;
                 }

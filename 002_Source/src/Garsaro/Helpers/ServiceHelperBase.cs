@@ -65,7 +65,7 @@ namespace Garsaro.Helpers
 
         public void SendCrash(Exception exception)
         {
-            var c = new HttpClient();
+            using var c = new HttpClient();
             c.Timeout = TimeSpan.FromSeconds(2);
 
             var platf = PlatformResolverWrapper.Instance.OS.ToLower();

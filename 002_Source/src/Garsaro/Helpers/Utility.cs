@@ -88,6 +88,7 @@ namespace Garsaro.Helpers
                         {
                             yield return e;
                         }
+                        yield break;
                     }
                 }
             }
@@ -98,7 +99,7 @@ namespace Garsaro.Helpers
             if (n1 == n2) return true;
             if (n1 == null || n2 == null) return false;
             if (n1.Length != n2.Length) return false;
-            return n1.Count(n => n2.Contains(n)) == n1.Length;
+            return n1.GroupBy(n => n).All(g => n2.Count(n => Equals(n, g.Key)) == g.Count());
         }
 
     }

@@ -74,7 +74,7 @@ namespace Garsaro.Interfaces
         public CrossHttpResponse(byte[] data, IEnumerable<KeyValuePair<string, IEnumerable<string>>> headers)
         {
             Data = data;
-            _headers = new Dictionary<string, string[]>();
+            _headers = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
 
             foreach (var header in headers)
             {

@@ -71,7 +71,7 @@ namespace Garsaro.MobileApp.Shared
         public bool AddOrUpdateValue(string key, DateTime value)
         {
             bool ret = !_values.ContainsKey(key);
-            this[key] = value.Ticks.ToString();
+            this[key] = (value.Kind == DateTimeKind.Utc ? -value.Ticks : value.Ticks).ToString(CultureInfo.InvariantCulture);
             return ret;
         }
 

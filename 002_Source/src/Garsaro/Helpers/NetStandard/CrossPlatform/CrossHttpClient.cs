@@ -50,11 +50,11 @@ namespace Garsaro.Helpers.NetStandard.CrossPlatform
 
 		public async Task<CrossHttpResponse> GetAsync(string url, bool compressed = false)
 		{
-			var response = await _client.GetAsync (url);
+			using var response = await _client.GetAsync (url);
 			response.EnsureSuccessStatusCode ();
 
 			if (compressed) {
-				var s = new DeflateStream (await response.Content.ReadAsStreamAsync (), CompressionMode.Decompress);
+				using var s = new DeflateStream (await response.Content.ReadAsStreamAsync (), CompressionMode.Decompress);
 				var mem = new MemoryStream ();
 				await s.CopyToAsync (mem);
 
@@ -66,11 +66,11 @@ namespace Garsaro.Helpers.NetStandard.CrossPlatform
 
 		public async Task<CrossHttpResponse> GetAsync(string url, CancellationToken token, bool compressed = false)
 		{
-			var response = await _client.GetAsync (url, token);
+			using var response = await _client.GetAsync (url, token);
 			response.EnsureSuccessStatusCode ();
 
 			if (compressed) {
-				var s = new DeflateStream (await response.Content.ReadAsStreamAsync (), CompressionMode.Decompress);
+				using var s = new DeflateStream (await response.Content.ReadAsStreamAsync (), CompressionMode.Decompress);
 				var mem = new MemoryStream ();
 				await s.CopyToAsync (mem);
 
@@ -95,12 +95,12 @@ namespace Garsaro.Helpers.NetStandard.CrossPlatform
 				c.Headers.ContentType = new MediaTypeHeaderValue ("application/octet-stream");
 			}
 
-			var response = await _client.PostAsync (url, c, cancel);
+			using var response = await _client.PostAsync (url, c, cancel);
 			response.EnsureSuccessStatusCode ();
 
 
 			if (compressed) {
-				var s = new DeflateStream (await response.Content.ReadAsStreamAsync (), CompressionMode.Decompress);
+				using var s = new DeflateStream (await response.Content.ReadAsStreamAsync (), CompressionMode.Decompress);
 				var mem = new MemoryStream ();
 				await s.CopyToAsync (mem);
 
