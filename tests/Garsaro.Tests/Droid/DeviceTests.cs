@@ -93,7 +93,7 @@ namespace Garsaro.Tests.Droid
             Assert.True(SysInfo.IsIdleMode());
             Build.VERSION.SdkInt = BuildVersionCodes.Lollipop;
             Assert.Null(SysInfo.IsBatteryOptimized());
-            Assert.True(SysInfo.IsIdleMode());
+            Assert.Null(SysInfo.IsIdleMode());
             Assert.False(SysInfo.IsPowerSaveMode());
             Build.VERSION.SdkInt = BuildVersionCodes.Kitkat;
             Assert.Null(SysInfo.IsIdleMode());

@@ -59,7 +59,7 @@ namespace Garsaro.Droid.Shared.Helpers
             catch (Exception)
             {
             }
-            if (pInfo != null)
+            if (pInfo?.RequestedPermissions != null)
             {
                 foreach (var permissionName in pInfo.RequestedPermissions)
                 {

@@ -92,6 +92,14 @@ namespace Garsaro.Droid.Shared.Helpers
         {
             tok.Register(() =>
             {
+                Queue.InvokeAsync(() =>
+                {
+                    if (ActiveConnection != null)
+                    {
+                        Context.UnbindService(ActiveConnection);
+                        DropConnection();
+                    }
+                });
                 Queue.Quit();
             });
         }

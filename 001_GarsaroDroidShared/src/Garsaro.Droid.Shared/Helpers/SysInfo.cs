@@ -28,7 +28,7 @@ namespace Garsaro.Droid.Shared.Helpers
 
         public static bool? IsIdleMode()
         {
-            if(Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
+            if(Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 return PowerManager.IsDeviceIdleMode;
             }
